@@ -1,0 +1,12 @@
+using System;
+
+namespace NewsExchangeCommon.Models.Exceptions
+{
+    /// <summary>
+    /// Thrown with no message; callers tell the cause by type alone.
+    /// </summary>
+    public class NotAuthorizedException : Exception
+    {
+        public NotAuthorizedException() : base() { }
+    }
+}

@@ -1,0 +1,11 @@
+using NewsExchangeCommon.Models.Realm;
+
+namespace NewsExchangeCommon.Repositories
+{
+    /// <summary>
+    /// Realm storage for Source objects.
+    /// </summary>
+    public class SourceRepository : BaseRepository<Source>
+    {
+    }
+}
