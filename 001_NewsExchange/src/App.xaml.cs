@@ -2,7 +2,6 @@ using FFImageLoading;
 using FFImageLoading.Config;
 using NewsExchange.Pages;
 using NewsExchangeCommon.Core;
-using NewsExchangeCommon.CoreCrossPlatform;
 using System.Net.Http;
 using System.Net.Security;
 using Syncfusion.Licensing;

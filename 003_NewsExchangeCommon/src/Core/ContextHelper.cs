@@ -13,7 +13,7 @@ namespace NewsExchangeCommon.Core
     public static class ContextHelper
     {
         /// <summary>BASE_URL url</summary>
-        public const string BASE_URL = "https://news-mobile.example/mobilebackend/mobile/";
+        public static string BASE_URL { get; set; } = "https://news-mobile.example/mobilebackend/mobile/";
 
         /// <summary>URL_LOGIN url</summary>
         public const string URL_LOGIN = "login";

@@ -1,4 +1,5 @@
 using System;
+using NewsExchangeCommon.Interfaces;
 
 namespace NewsExchangeCommon.Core
 {

@@ -1,4 +1,3 @@
-using NewsExchangeCommon.Business.AppManager;
 using Xamarin.Essentials;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;

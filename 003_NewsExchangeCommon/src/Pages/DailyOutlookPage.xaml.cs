@@ -1,4 +1,3 @@
-using NewsExchangeCommon.Resources;
 using NewsExchangeCommon.ViewModels;
 using System;
 using System.Threading.Tasks;

@@ -1,7 +1,6 @@
 using System;
 using System.Diagnostics;
 using System.Linq;
-using NewsExchangeCommon.Entities;
 using Syncfusion.ListView.XForms;
 using Syncfusion.SfPullToRefresh.XForms;
 using Xamarin.Essentials;
@@ -12,6 +11,18 @@ namespace NewsExchangeCommon.Pages
 {
     public abstract partial class NewsListPage : BasePage
     {
+        private NewsListPage newsListPage;
+        private ToolbarItem notificationToolbarItem;
+        private StackLayout quickFilters;
+        private Picker filterPicker;
+        private Label timeOutLabel;
+        private SfPullToRefresh pullToRefresh;
+        private SfListView newsListView;
+        private GridLayout gridLayoutManager;
+        private ContentView popupTypeView;
+        private StackLayout typeStackLayout;
+        private SfListView typeListView;
+
         /// <summary>
         /// Order matters: popupTypeView is added to absoluteLayout after mainLayout, so when
         /// visible it draws over the whole page and catches taps.
@@ -207,13 +218,7 @@ namespace NewsExchangeCommon.Pages
             gridLayoutManager.SetBinding(GridLayout.SpanCountProperty, "ListColumnCount");
             newsListView.LayoutManager = gridLayoutManager;
 
-            var newsItemTemplate = new DataTemplate();
-            var newsItemTemplateLoader = new NewsItemTemplateLoader
-            {
-                parentValues = new object[] { newsItemTemplate, newsListView, pullToRefresh, mainLayout, absoluteLayout, this },
-                root = this
-            };
-            ((Xamarin.Forms.Internals.IDataTemplate)newsItemTemplate).LoadTemplate = newsItemTemplateLoader.LoadDataTemplate;
+            var newsItemTemplate = CreateNewsItemTemplate();
             newsListView.ItemTemplate = newsItemTemplate;
 
             pullToRefresh.PullableContent = newsListView;
@@ -267,13 +272,7 @@ namespace NewsExchangeCommon.Pages
             typeListView.Margin = new Thickness(5, 5, 5, 0);
             typeListView.ItemTapped += TypeListView_ItemTapped;
 
-            var typeItemTemplate = new DataTemplate();
-            var typeItemTemplateLoader = new TypeItemTemplateLoader
-            {
-                parentValues = new object[] { typeItemTemplate, typeListView, typeStackLayout, popupLayout, popupTypeView, absoluteLayout, this },
-                root = this
-            };
-            ((Xamarin.Forms.Internals.IDataTemplate)typeItemTemplate).LoadTemplate = typeItemTemplateLoader.LoadDataTemplate;
+            var typeItemTemplate = CreateTypeItemTemplate();
             typeListView.ItemTemplate = typeItemTemplate;
             typeStackLayout.Children.Add(typeListView);
 

@@ -1,18 +1,14 @@
-using NewsExchangeCommon.Common;
 using NewsExchangeCommon.Models;
 using NewsExchangeCommon.Models.Realm;
-using NewsExchangeCommon.Utilities;
 using NewsExchangeCommon.ViewModels;
 using NewsExchangeCommon.Views;
 using Realms;
 using Syncfusion.DataSource;
-using Syncfusion.DataSource.Extensions;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 
 namespace NewsExchangeCommon.Pages
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public abstract partial class NewsListPage : BasePage
     {
         /// <summary>

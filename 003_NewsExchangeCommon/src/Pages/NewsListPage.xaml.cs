@@ -7,7 +7,6 @@ using Xamarin.Forms.Xaml;
 using NewsExchangeCommon.ViewModels;
 using NewsExchangeCommon.Views;
 using NewsExchangeCommon.Pages.Templates;
-using NewsExchangeCommon.Properties;
 using Syncfusion.SfPullToRefresh.XForms;
 using NewsExchangeCommon.Interfaces;
 using System.Windows.Input;

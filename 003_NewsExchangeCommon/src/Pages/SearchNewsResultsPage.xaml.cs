@@ -6,7 +6,6 @@ using NewsExchangeCommon.Models.Realm;
 using NewsExchangeCommon.Pages.Templates;
 using NewsExchangeCommon.ViewModels;
 using NewsExchangeCommon.Views;
-using Syncfusion.XForms.PullToRefresh;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 

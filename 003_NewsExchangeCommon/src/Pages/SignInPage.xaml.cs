@@ -1,5 +1,4 @@
 using System;
-using NewsExchangeCommon.Resources;
 using NewsExchangeCommon.ViewModels;
 using Xamarin.Essentials;
 using Xamarin.Forms;

@@ -3,9 +3,11 @@ using Xamarin.Forms.Xaml;
 
 namespace NewsExchangeCommon.Views
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class NewsDetailsView : ContentView
     {
+        private FullScreenMediaElement mediaElement;
+        private WebView webView;
+
         /// <summary>
         /// Builds the whole detail tree in code; fields mediaElement and webView are assigned here,
         /// so other members of the partial class see them only after this runs.

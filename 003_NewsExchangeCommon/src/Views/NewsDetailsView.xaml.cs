@@ -12,6 +12,15 @@ namespace NewsExchangeCommon.Views
     public partial class NewsDetailsView : ContentView
     {
         public NewsDetailsViewModel ViewModel { get; set; }
+
+        public static readonly BindableProperty NewsItemProperty = BindableProperty.Create(nameof(NewsItem), typeof(News), typeof(NewsDetailsView), null, BindingMode.OneWay, propertyChanged: NewsItemPropertyChanged);
+
+        public News NewsItem
+        {
+            get => (News)GetValue(NewsItemProperty);
+            set => SetValue(NewsItemProperty, value);
+        }
+
         /// <summary>
         /// Pushes the bound item into the view model, which raises the NewsItem change handled in
         /// the constructor.

@@ -17,7 +17,7 @@ namespace NewsExchangeCommon.Wrappers
         public BaseWrapper()
         {
             CustomHttpClientFactory ss = new NewsExchangeCommon.Core.CustomHttpClientFactory();
-            _flurlClient = new FlurlClient("https://news-backend.example/mobilebackend/mobile/").Configure(settings =>
+            _flurlClient = new FlurlClient(ContextHelper.BASE_URL).Configure(settings =>
             {
                 // The client uses CustomHttpClientFactory for every request it sends.
                 settings.HttpClientFactory = new NewsExchangeCommon.Core.CustomHttpClientFactory();

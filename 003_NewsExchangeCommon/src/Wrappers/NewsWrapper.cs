@@ -44,7 +44,7 @@ namespace NewsExchangeCommon.Wrappers
         private void ResetFlurlClient()
         {
             var factory = new CustomHttpClientFactory();
-            _flurlClient = new FlurlClient("https://news-backend.example/mobilebackend/mobile/").Configure(settings =>
+            _flurlClient = new FlurlClient(ContextHelper.BASE_URL).Configure(settings =>
            {
                settings.HttpClientFactory = new CustomHttpClientFactory();
                settings.BeforeCall = call =>
@@ -100,7 +100,7 @@ namespace NewsExchangeCommon.Wrappers
             string result = null;
             try
             {
-                string URl = "https://news-backend.example/mobilebackend/mobile/";
+                string URl = ContextHelper.BASE_URL;
                 // An absolute URL is built here, so the client's base URL does not apply to this
                 // request.
                 var stream_url = URl.AppendPathSegment("preview")
@@ -126,14 +126,14 @@ namespace NewsExchangeCommon.Wrappers
         /// </summary>
         public string GetVideoUrlForDownload(String cdnId)
         {
-            return Url.Combine("https://news-backend.example/mobilebackend/mobile/", "videoDownload", cdnId, "mp4", cdnId + ".mp4");
+            return Url.Combine(ContextHelper.BASE_URL, "videoDownload", cdnId, "mp4", cdnId + ".mp4");
         }
 
 
 
         public string GetThumbnailUrl(String cdnId,int position = 0)
             {
-            return Url.Combine("https://news-backend.example/mobilebackend/mobile/", "thumbnail", cdnId, position.ToString());
+            return Url.Combine(ContextHelper.BASE_URL, "thumbnail", cdnId, position.ToString());
         }
 
         /// <summary>
