@@ -1,11 +1,9 @@
 using System;
 using Android.App;
 using Android.Content;
-using Android.Graphics.Drawables;
 using Android.Views;
 using Android.Widget;
 using NewsExchange.Droid.Renderers;
-using NewsExchangeUI;
 using Xamarin.Forms;
 using Xamarin.Forms.Platform.Android;
 [assembly: ExportRenderer(typeof(ContentPage), typeof(CustomPageRenderer))]

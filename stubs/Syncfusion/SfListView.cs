@@ -111,6 +111,21 @@ namespace Syncfusion.ListView.XForms
                 LoadMoreCommand.Execute(LoadMoreCommandParameter);
         }
 
+        bool loaded;
+
+        /// <summary>
+        /// As Syncfusion's does in Manual and Auto modes, the load-more command runs when the list is first laid out empty.
+        /// </summary>
+        protected override void OnSizeAllocated(double width, double height)
+        {
+            base.OnSizeAllocated(width, height);
+            if (loaded || width < 0)
+                return;
+            loaded = true;
+            if (ItemsSource == null || !ItemsSource.Cast<object>().Any())
+                LoadMore();
+        }
+
         protected override void OnBindingContextChanged()
         {
             base.OnBindingContextChanged();

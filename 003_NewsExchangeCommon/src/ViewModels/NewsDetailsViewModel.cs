@@ -84,7 +84,7 @@ namespace NewsExchangeCommon.ViewModels
         }
 
         /// <summary>
-        /// Looks for the file under a "VELVERIX" subfolder of downloadPath, using a fixed fallback
+        /// Looks for the file in the subfolder of downloadPath that DownloadVideo saves to, using a fixed fallback
         /// name when the item has no Filename.
         /// </summary>
         public bool ExistsVideoFileIn(string downloadPath)
@@ -94,7 +94,7 @@ namespace NewsExchangeCommon.ViewModels
             {
                 filename = NewsItem.Filename;
             }
-            var directoryPath = System.IO.Path.Combine(downloadPath, "VELVERIX");
+            var directoryPath = System.IO.Path.Combine(downloadPath, NewsWrapper.VIDEO_FOLDER);
             var currentPath = System.IO.Path.Combine(directoryPath, filename);
             return File.Exists(currentPath);
         }
