@@ -147,6 +147,11 @@ namespace NewsExchangeDevice
                     else
                     {
                         tap = () => gesture.SendTapped(view);
+                        // A translucent backdrop that takes taps (a popup's or an overlay's) is tapped as "outside".
+                        if (view.BackgroundColor.A > 0 && view.BackgroundColor.A < 1)
+                        {
+                            Add(Taps, "outside", tap);
+                        }
                     }
                 }
                 if (row == null && items != null && items.Contains(view.BindingContext))
