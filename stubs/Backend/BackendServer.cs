@@ -109,7 +109,7 @@ namespace Backend
                     var (categories, sources, types) = (List("categories"), List("sources"), List("transmissionTypes"));
                     var (from, to) = (Date("startDate"), Date("stopDate"));
                     var horizon = DateTimeOffset.Now.AddDays(Number("includeNonDiffused", 0));
-                    var text = q.TryGetValue("text", out var t) ? Uri.UnescapeDataString(t.ToString()) : null;
+                    var text = q.TryGetValue("text", out var t) ? t.ToString() : null;
                     var found = news.Where(i => i.Start <= horizon && (from == null || i.Start >= from) && (to == null || i.Start <= to)
                         && (categories == null || i.Categories.Intersect(categories).Any())
                         && (sources == null || sources.Contains(i.Source)) && (types == null || types.Contains(i.Type))
@@ -153,9 +153,10 @@ namespace Backend
             {
                 var q = req.Query;
                 var type = q.TryGetValue("type", out var t) ? t.ToString() : "ALL";
-                DateTime Day(string key) => q.TryGetValue(key, out var v) && DateTime.TryParseExact(v, DateFormat, CultureInfo.InvariantCulture, DateTimeStyles.None, out var d)
-                    ? d.Date : DateTime.Today;
-                var (from, to) = (Day("startDate"), Day("stopDate"));
+                DateTime? Day(string key) => !q.TryGetValue(key, out var v) ? DateTime.Today
+                    : DateTime.TryParseExact(v, DateFormat, CultureInfo.InvariantCulture, DateTimeStyles.None, out var d) ? d.Date : null;
+                if (Day("startDate") is not DateTime from || Day("stopDate") is not DateTime to)
+                    return Results.BadRequest("startDate or stopDate unreadable");
                 string Format(DateTime d) => d.ToString("dd/MM/yyyy", CultureInfo.InvariantCulture);
                 var entries = outlooks.Select(o => (Date: started.Date.AddDays(o.Day), o))
                     .Where(e => e.Date >= from && e.Date <= to && (type == "ALL" || string.Equals(type, e.o.Type, StringComparison.OrdinalIgnoreCase)))

@@ -146,6 +146,14 @@ namespace NewsExchangeDevice
                         arg == "" ? new Dictionary<string, object>() : new Dictionary<string, object> { ["id"] = arg });
                     Android.App.Activity.Launch<MainActivity>();
                     return null;
+                case "notifications":
+                    // The app's notification setting in the device's settings, which DeviceUtils reads.
+                    if (arg != "on" && arg != "off")
+                    {
+                        return "notifications needs on or off";
+                    }
+                    Android.App.NotificationManager.Enabled = arg == "on";
+                    return null;
             }
             if (Screen.Dialogs.Count > 0)
             {
@@ -155,12 +163,16 @@ namespace NewsExchangeDevice
             {
                 case "tap":
                 case "doubletap":
-                    return Act(verb == "tap" ? screen.Taps : screen.DoubleTaps, arg) ? null : "nothing to " + verb + ": " + arg;
+                    return Act(verb == "tap" ? screen.Taps : screen.DoubleTaps, verb, arg);
                 case "type":
                     var input = Find(screen.Inputs, left, i => i.Placeholder);
                     if (input == null)
                     {
                         return "no entry \"" + left + "\"";
+                    }
+                    if (screen.Disabled.Contains(input))
+                    {
+                        return "entry \"" + left + "\" is disabled";
                     }
                     input.Text = right;
                     return null;
@@ -169,6 +181,10 @@ namespace NewsExchangeDevice
                     if (picker == null)
                     {
                         return "no picker \"" + left + "\"";
+                    }
+                    if (screen.Disabled.Contains(picker))
+                    {
+                        return "picker \"" + left + "\" is disabled";
                     }
                     var item = right == "" ? null : Find(picker.Items.ToList(), right, i => i);
                     if (item == null)
@@ -183,6 +199,10 @@ namespace NewsExchangeDevice
                     {
                         return "no date picker " + left + " or no yyyy-mm-dd date";
                     }
+                    if (screen.Disabled.Contains(date))
+                    {
+                        return "date picker " + left + " is disabled";
+                    }
                     date.Date = day;
                     return null;
                 case "toggle":
@@ -190,6 +210,10 @@ namespace NewsExchangeDevice
                     if (toggle == null)
                     {
                         return "no switch " + arg;
+                    }
+                    if (screen.Disabled.Contains(toggle))
+                    {
+                        return "switch " + arg + " is disabled";
                     }
                     toggle.IsToggled = !toggle.IsToggled;
                     return null;
@@ -234,15 +258,20 @@ namespace NewsExchangeDevice
         static T Nth<T>(IList<T> items, string number) where T : class =>
             int.TryParse(number, out var n) && n >= 1 && n <= items.Count ? items[n - 1] : null;
 
-        static bool Act(IList<(string Text, Action Act)> targets, string text)
+        /// <summary>Taps the target with the text; the error if there is none or it is disabled.</summary>
+        static string Act(IList<(string Text, Action Act)> targets, string verb, string text)
         {
             var target = targets.FirstOrDefault(t => string.Equals(t.Text, text, StringComparison.OrdinalIgnoreCase));
             if (target.Act == null)
             {
                 target = targets.FirstOrDefault(t => t.Text.IndexOf(text, StringComparison.OrdinalIgnoreCase) >= 0);
             }
-            target.Act?.Invoke();
-            return target.Act != null;
+            if (target.Act == null || target.Act == ScreenReader.Refused)
+            {
+                return target.Act == null ? "nothing to " + verb + ": " + text : target.Text + " is disabled";
+            }
+            target.Act();
+            return null;
         }
 
         /// <summary>Moves the device's clock on, letting each timer due on the way fire and its work settle.</summary>

@@ -28,6 +28,11 @@ namespace NewsExchangeDevice
         public readonly List<SfPullToRefresh> Pullables = new List<SfPullToRefresh>();
         public readonly List<SfListView> Lists = new List<SfListView>();
         public FlyoutPage Flyout;
+        /// <summary>The views that are disabled, or inside a disabled view: the person can't use them.</summary>
+        public readonly HashSet<Element> Disabled = new HashSet<Element>();
+        /// <summary>What tapping a disabled view does: the device refuses it.</summary>
+        public static readonly Action Refused = () => { };
+        bool _enabled = true;
 
         /// <summary>A row of a list: its parts on one line, tapped as a whole.</summary>
         class Row
@@ -132,6 +137,19 @@ namespace NewsExchangeDevice
 
         void Read(Element element, Action tap, Action doubleTap, Row row, HashSet<object> items)
         {
+            // A disabled view takes no touch, nor do the views inside it.
+            var enabled = _enabled;
+            _enabled &= !(element is VisualElement visual) || visual.IsEnabled;
+            if (!_enabled)
+            {
+                Disabled.Add(element);
+            }
+            ReadView(element, tap, doubleTap, row, items);
+            _enabled = enabled;
+        }
+
+        void ReadView(Element element, Action tap, Action doubleTap, Row row, HashSet<object> items)
+        {
             if (element is VisualElement visual && (!visual.IsVisible || visual.Opacity == 0 || visual.Width == 0))
             {
                 return;
@@ -180,7 +198,7 @@ namespace NewsExchangeDevice
                     Show("editor \"" + editor.Placeholder + "\": " + editor.Text, null, null, row);
                     break;
                 case Button button:
-                    Show("[" + (string.IsNullOrEmpty(button.Text) ? "icon " + Name(button.ImageSource) : button.Text) + "]" + (button.IsEnabled ? "" : " (disabled)"), ((IButtonController)button).SendClicked, doubleTap, row);
+                    Show("[" + (string.IsNullOrEmpty(button.Text) ? "icon " + Name(button.ImageSource) : button.Text) + "]", ((IButtonController)button).SendClicked, doubleTap, row);
                     break;
                 case ImageButton imageButton:
                     Show("[icon " + Name(imageButton.Source) + "]", imageButton.SendClicked, doubleTap, row);
@@ -288,8 +306,13 @@ namespace NewsExchangeDevice
             {
                 return;
             }
+            if (!_enabled)
+            {
+                (tap, doubleTap) = (tap == null ? null : Refused, doubleTap == null ? null : Refused);
+            }
             Add(Taps, text.Trim('[', ']'), tap);
             Add(DoubleTaps, text.Trim('[', ']'), doubleTap);
+            text += _enabled ? "" : " (disabled)";
             if (row != null)
             {
                 row.Parts.Add(text);

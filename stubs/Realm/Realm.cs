@@ -1,20 +1,27 @@
-// Stand-in for Realm's object store (no Realm package is served here): an in-memory store per configuration, kept by type and primary key.
+// Stand-in for Realm's object store (no Realm package is served here): objects kept by type and primary key,
+// in a file at the configuration's database path that is read when first opened and written on each commit.
 using System;
+using System.Collections;
 using System.Collections.Generic;
 using System.ComponentModel;
+using System.IO;
 using System.Linq;
 using System.Reflection;
 using System.Threading;
+using Newtonsoft.Json;
+using Newtonsoft.Json.Linq;
 using Realms.Exceptions;
 using Realms.Weaving;
+using Xamarin.Essentials;
 
 namespace Realms
 {
     public class RealmConfigurationBase
     {
-        internal readonly Dictionary<Type, List<RealmObjectBase>> Tables = new Dictionary<Type, List<RealmObjectBase>>();
-
         public ulong SchemaVersion { get; set; }
+
+        /// <summary>As on Android: default.realm in the app's files folder, the device's data folder.</summary>
+        internal string DatabasePath => Path.Combine(FileSystem.AppDataDirectory, "default.realm");
     }
 
     public class RealmConfiguration : RealmConfigurationBase
@@ -24,14 +31,16 @@ namespace Realms
 
     public class Realm
     {
+        private readonly RealmFile file;
         private readonly Dictionary<Type, List<RealmObjectBase>> tables;
 
-        private Realm(RealmConfigurationBase config)
+        internal Realm(RealmFile file)
         {
-            tables = config.Tables;
+            this.file = file;
+            tables = file.Tables;
         }
 
-        public static Realm GetInstance(RealmConfigurationBase config) => new Realm(config);
+        public static Realm GetInstance(RealmConfigurationBase config) => new Realm(RealmFile.Open(config.DatabasePath));
 
         private List<RealmObjectBase> Table(Type type)
         {
@@ -88,33 +97,131 @@ namespace Realms
             lock (tables) Table(obj.GetType()).RemoveAll(o => o == obj || o.Row != null && o.Row == obj.Row);
         }
 
-        public void RemoveAll()
+        public void RemoveAll<T>() where T : RealmObject
         {
-            lock (tables) tables.Clear();
+            lock (tables) Table(typeof(T)).Clear();
         }
 
         /// <summary>
         /// Holds the store until committed or disposed, so other threads see the writes together.
         /// </summary>
-        public Transaction BeginWrite() => new Transaction(tables);
+        public Transaction BeginWrite() => new Transaction(file);
     }
 
     public class Transaction : IDisposable
     {
-        private object gate;
+        private RealmFile file;
 
-        internal Transaction(object gate)
+        internal Transaction(RealmFile file)
         {
-            Monitor.Enter(gate);
-            this.gate = gate;
+            Monitor.Enter(file.Tables);
+            this.file = file;
         }
 
-        public void Commit() => Dispose();
+        /// <summary>Writes the store to its file.</summary>
+        public void Commit()
+        {
+            file?.Save();
+            Dispose();
+        }
 
         public void Dispose()
         {
-            if (gate != null) Monitor.Exit(gate);
-            gate = null;
+            if (file != null) Monitor.Exit(file.Tables);
+            file = null;
+        }
+    }
+
+    /// <summary>
+    /// The objects of one realm file, by type. In the file each object is its stored values by name, and a link
+    /// to another object is {"$ref": n}, n counting the objects in the file's order.
+    /// </summary>
+    internal class RealmFile
+    {
+        private static readonly Dictionary<string, RealmFile> opened = new Dictionary<string, RealmFile>();
+        internal readonly Dictionary<Type, List<RealmObjectBase>> Tables = new Dictionary<Type, List<RealmObjectBase>>();
+        private readonly string path;
+
+        private RealmFile(string path)
+        {
+            this.path = path;
+        }
+
+        internal static RealmFile Open(string path)
+        {
+            lock (opened)
+            {
+                if (!opened.TryGetValue(path, out var file))
+                {
+                    opened[path] = file = new RealmFile(path);
+                    file.Load();
+                }
+                return file;
+            }
+        }
+
+        private static IEnumerable<KeyValuePair<string, object>> Values(RealmObjectBase obj) => obj.Row ?? obj.GetType().GetProperties()
+            .Where(p => p.GetGetMethod() != null && p.GetSetMethod() != null).ToDictionary(p => p.Name, p => p.GetValue(obj));
+
+        internal void Save()
+        {
+            var ids = Tables.SelectMany(t => t.Value).Select((o, i) => (o, i)).ToDictionary(p => p.o, p => p.i);
+            JToken Link(RealmObjectBase obj)
+            {
+                // An object that another with its primary key replaced is linked to that one.
+                var key = obj.GetType().GetProperties().FirstOrDefault(p => p.IsDefined(typeof(PrimaryKeyAttribute)));
+                var stored = ids.ContainsKey(obj) || key == null || !Tables.TryGetValue(obj.GetType(), out var table) ? obj
+                    : table.FirstOrDefault(o => Equals(key.GetValue(o), key.GetValue(obj)));
+                return stored != null && ids.TryGetValue(stored, out var id) ? new JObject { ["$ref"] = id } : null;
+            }
+            JToken Value(object value) => value is RealmObjectBase obj ? Link(obj)
+                : value is IEnumerable<RealmObjectBase> list ? new JArray(list.Select(Link).Where(l => l != null))
+                : value == null ? JValue.CreateNull() : JToken.FromObject(value);
+            var json = new JObject();
+            foreach (var table in Tables)
+            {
+                json[table.Key.AssemblyQualifiedName] = new JArray(table.Value.Select(o => new JObject(Values(o).Select(v => new JProperty(v.Key, Value(v.Value))))));
+            }
+            File.WriteAllText(path, json.ToString(Formatting.None));
+        }
+
+        private void Load()
+        {
+            if (!File.Exists(path)) return;
+            var json = JsonConvert.DeserializeObject<JObject>(File.ReadAllText(path), new JsonSerializerSettings { DateParseHandling = DateParseHandling.None });
+            var realm = new Realm(this);
+            var objects = new List<(RealmObjectBase Obj, JObject Values)>();
+            foreach (var table in json.Properties())
+            {
+                var type = Type.GetType(table.Name, true);
+                var woven = type.IsDefined(typeof(WovenAttribute));
+                Tables[type] = table.Value.Select(values =>
+                {
+                    var obj = (RealmObjectBase)Activator.CreateInstance(type);
+                    obj.Realm = realm;
+                    obj.Row = woven ? new Dictionary<string, object>() : null;
+                    objects.Add((obj, (JObject)values));
+                    return obj;
+                }).ToList();
+            }
+            object Read(JToken token, Type type)
+            {
+                if (token is JObject link) return objects[(int)link["$ref"]].Obj;
+                if (!(token is JArray links)) return token.ToObject(type);
+                var list = (IList)Activator.CreateInstance(typeof(List<>).MakeGenericType(type.GetGenericArguments()));
+                foreach (var l in links) list.Add(Read(l, null));
+                return list;
+            }
+            foreach (var (obj, values) in objects)
+            {
+                foreach (var value in values.Properties())
+                {
+                    var property = obj.GetType().GetProperty(value.Name);
+                    var read = Read(value.Value, property.PropertyType);
+                    if (obj.Row != null) obj.Row[value.Name] = read;
+                    else property.SetValue(obj, read);
+                }
+            }
         }
     }
 

@@ -4,7 +4,6 @@ using System.IO;
 using Microsoft.AspNetCore.Builder;
 using NewsExchangeDevice;
 using Plugin.FirebasePushNotification;
-using Realms;
 using Xunit;
 
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
@@ -38,7 +37,6 @@ namespace NewsExchange.Tests
             data = data ?? NewFolder();
             if (!Directory.Exists(data))
             {
-                Realm.GetInstance(RealmConfiguration.DefaultConfiguration).RemoveAll();
                 CrossFirebasePushNotification.Current.UnsubscribeAll();
             }
             Environment.SetEnvironmentVariable("NEWSEXCHANGE_BACKEND", backend ?? Url);

@@ -42,6 +42,25 @@ namespace NewsExchange.Tests
             }
         }
 
+        /// <summary>Runs the device as a process of its own, as README starts it: its first screen, then the screen after each command.</summary>
+        static string[] Device(string backend, string idiom, string data, params string[] commands)
+        {
+            var start = new ProcessStartInfo(Environment.GetEnvironmentVariable("DOTNET_HOST_PATH") ?? "dotnet", "\"" + Path.Combine(AppContext.BaseDirectory, "Device.dll") + "\"")
+            {
+                RedirectStandardInput = true,
+                RedirectStandardOutput = true
+            };
+            start.Environment["NEWSEXCHANGE_BACKEND"] = backend;
+            start.Environment["NEWSEXCHANGE_IDIOM"] = idiom;
+            start.Environment["NEWSEXCHANGE_DATA"] = data;
+            using var device = Process.Start(start);
+            device.StandardInput.Write(string.Join("\n", commands) + "\nquit\n");
+            device.StandardInput.Close();
+            var output = device.StandardOutput.ReadToEnd();
+            device.WaitForExit();
+            return output.Split("\n$ ");
+        }
+
         static int Calls(string data, string path) => Regex.Matches(File.ReadAllText(Path.Combine(data, "NewsExchange.log")), "Calling .*" + Regex.Escape(path)).Count;
 
         [Fact]
@@ -105,13 +124,14 @@ namespace NewsExchange.Tests
                 Assert.Matches(@"NX1001/0 \([1-9]\d* bytes\)", screen);
                 Assert.DoesNotContain("AID-CONVOY", screen);
             }
+            // Another device process on the same folder opens with the news that the first one stored.
             var (calls, token) = (0, @"{""token"":""" + ContextHelper.AccessToken().Result + @"""}");
             using (var server = new FakeServer(p => p.Contains("/login") ? (200, token) : p.Contains("/news") ? (calls++ == 0 ? 500 : 0, "") : (404, "")))
-            using (var phone = app.Open(out var screen, data, server.Url))
             {
-                Assert.Contains("EU-LEADERS-AGREE-ON-JOINT-EN", screen);
-                Assert.Contains(TimeOut, phone.Run("pull"));
-                Assert.DoesNotContain(TimeOut, phone.Run("wait 6"));
+                var screens = Device(server.Url, "phone", data, "pull", "wait 6");
+                Assert.Contains("EU-LEADERS-AGREE-ON-JOINT-EN", screens[0]);
+                Assert.Contains(TimeOut, screens[1]);
+                Assert.DoesNotContain(TimeOut, screens[2]);
             }
             using (var phone = app.Open(out _, data))
             {
@@ -131,6 +151,8 @@ namespace NewsExchange.Tests
                 screen = phone.Run("tap Ok");
                 InOrder(screen, "CUP-FINAL-ENDS-IN-DRAMATIC-P", "TEENAGER-REACHES-FIRST-TENNI");
                 Assert.DoesNotContain("EU-LEADERS", screen);
+                phone.Run("tap search");
+                Assert.Contains("[MIDDLE-EAST]", phone.Run("tap CATEGORIES"));
             }
         }
 
@@ -173,9 +195,13 @@ namespace NewsExchange.Tests
             Assert.DoesNotContain("EU-LEADERS", screen);
             InOrder(phone.Run("tap BORDER-CROSSING"), "BORDER-CROSSING-REOPENS-AFTE", "LEAD", "Sarajevo, BALKANTV");
             phone.Run("back");
+            phone.Run("back");
+            phone.Run("tap EUROPE");
+            phone.Run("tap MIDDLE-EAST");
+            Assert.Contains("AID-CONVOY-REACHES-NORTHERN-", phone.Run("tap Search"));
             Assert.Contains("== News ==", phone.Run("tap Cancel"));
             phone.Run("tap search");
-            phone.Run("type Full Text Search = Breaking");
+            phone.Run("type Full Text Search = rail line");
             phone.Run("tap TYPES");
             phone.Run("tap EVF");
             phone.Run("tap SOURCE");
@@ -269,7 +295,7 @@ namespace NewsExchange.Tests
             phone.Run("tap notification_on");
             phone.Run("toggle 1");
             Assert.Contains("[notification_evf]", phone.Run("tap notification_on"));
-            Android.App.NotificationManager.Enabled = false;
+            phone.Run("notifications off");
             try
             {
                 InOrder(phone.Run("tap notification_evf"), "[notification_off]", "Notifications are not allowed on your device",
@@ -278,7 +304,7 @@ namespace NewsExchange.Tests
             }
             finally
             {
-                Android.App.NotificationManager.Enabled = true;
+                phone.Run("notifications on");
             }
         }
 
@@ -338,20 +364,16 @@ namespace NewsExchange.Tests
         [Fact]
         public void J18_ATabletShowsListAndDetailsSideBySideInLandscape()
         {
-            var start = new ProcessStartInfo(Environment.GetEnvironmentVariable("DOTNET_HOST_PATH") ?? "dotnet", "\"" + Path.Combine(AppContext.BaseDirectory, "Device.dll") + "\"")
-            {
-                RedirectStandardInput = true,
-                RedirectStandardOutput = true
-            };
-            start.Environment["NEWSEXCHANGE_BACKEND"] = app.Url;
-            start.Environment["NEWSEXCHANGE_IDIOM"] = "tablet";
-            start.Environment["NEWSEXCHANGE_DATA"] = AppFixture.NewFolder();
-            using var device = Process.Start(start);
-            device.StandardInput.Write("type USERNAME = demo\ntype PASSWORD = demo123\ntap LOG IN\nanswer Ok\nrotate\ntap EU-LEADERS\nquit\n");
-            device.StandardInput.Close();
-            var output = device.StandardOutput.ReadToEnd();
-            device.WaitForExit();
-            InOrder(output.Substring(output.LastIndexOf("$ tap EU-LEADERS")), "== News ==", "AVALANCHE-BLOCKS-MAIN-ALPINE", "Brussels, NEXA");
+            var screens = Device(app.Url, "tablet", AppFixture.NewFolder(), "type USERNAME = demo", "type PASSWORD = demo123", "tap LOG IN", "answer Ok",
+                "tap LIVE", "tap NEWS", "rotate", "tap EU-LEADERS", "tap SOCIAL-VIDEO", "tap EU-LEADERS", "tap SOCIAL-VIDEO", "tap PARLIAMENT");
+            // In portrait the menu stands docked beside the page.
+            InOrder(screens[5], "== Live ==", "-- menu --", "VELVERIX 1");
+            Assert.DoesNotContain("Crash", screens[5]);
+            Assert.Contains("== News ==", screens[6]);
+            InOrder(screens[8], "== News ==", "AVALANCHE-BLOCKS-MAIN-ALPINE", "[media ~/video/NX1001/mp4 (Playing)]", "Brussels, NEXA");
+            Assert.Contains("web embeds https://social.news-exchange.example/player/EYE4410", screens[9]);
+            Assert.Contains("[media ~/video/NX1001/mp4 (Playing)]", screens[10]);
+            Assert.DoesNotContain("web embeds", screens[12]);
         }
 
         [Fact]

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Text.RegularExpressions;
@@ -125,10 +126,16 @@ namespace NewsExchange.Tests
                 FromDate = new DateTime(2024, 3, 5, 14, 7, 9), ToDate = new DateTime(2024, 12, 31, 23, 0, 0),
                 Limit = 20, Offset = 30, StartCdnId = "c9", Search = "a b&c", IncludeNonDiffused = "7"
             };
-            var q = new FlurlClient("http://127.0.0.1/").Request("news").WithSearchFilters(filters).Url.QueryParams;
+            // Dates are sent alike whatever the phone's date separator.
+            var culture = (CultureInfo)CultureInfo.InvariantCulture.Clone();
+            culture.DateTimeFormat.DateSeparator = ".";
+            CultureInfo.CurrentCulture = culture;
+            var url = new FlurlClient("http://127.0.0.1/").Request("news").WithSearchFilters(filters).Url;
+            CultureInfo.CurrentCulture = CultureInfo.InvariantCulture;
             var expected = "categories=MIDDLEEAST,X sources=S1 transmissionTypes=NE_D,EVF startDate=05/03/24T14:07:09z stopDate=31/12/24T23:00:00z "
-                + "limit=20 offset=30 startCdnid=c9 text=a%20b%26c includeNonDiffused=7";
-            Assert.Equal(expected, string.Join(" ", q.Select(p => p.Name + "=" + p.Value)));
+                + "limit=20 offset=30 startCdnid=c9 text=a b&c includeNonDiffused=7";
+            Assert.Equal(expected, string.Join(" ", url.QueryParams.Select(p => p.Name + "=" + p.Value)));
+            Assert.Contains("&text=a%20b%26c&", url.ToString());
             var none = new SearchFilters { Limit = 0, Search = "", StartCdnId = "" };
             Assert.Empty(new FlurlClient("http://127.0.0.1/").Request("news").WithSearchFilters(none).Url.QueryParams);
         }

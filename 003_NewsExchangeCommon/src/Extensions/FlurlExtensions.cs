@@ -3,6 +3,7 @@ using Flurl.Http;
 using NewsExchangeCommon.Models;
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Linq;
 
 namespace NewsExchangeCommon.Extensions
@@ -74,13 +75,13 @@ namespace NewsExchangeCommon.Extensions
             if (searchFilters.FromDate != null)
             {
                 // Two-digit year, day first, with literal 'T' and 'z'. 5 March 2024 14:07:09
-                // becomes "05/03/24T14:07:09z". The time is not converted to UTC first.
-                request = request.SetQueryParam(NEWS_START_PARAM, searchFilters.FromDate?.ToString("dd/MM/yy'T'HH:mm:ss'z'"));
+                // becomes "05/03/24T14:07:09z" in any culture. The time is not converted to UTC first.
+                request = request.SetQueryParam(NEWS_START_PARAM, searchFilters.FromDate?.ToString("dd/MM/yy'T'HH:mm:ss'z'", CultureInfo.InvariantCulture));
             }
 
             if (searchFilters.ToDate != null)
             {
-                request = request.SetQueryParam(NEWS_STOP_PARAM, searchFilters.ToDate?.ToString("dd/MM/yy'T'HH:mm:ss'z'"));
+                request = request.SetQueryParam(NEWS_STOP_PARAM, searchFilters.ToDate?.ToString("dd/MM/yy'T'HH:mm:ss'z'", CultureInfo.InvariantCulture));
             }
 
             // Limit and Offset are only sent when positive, so zero leaves the server default in
@@ -102,9 +103,8 @@ namespace NewsExchangeCommon.Extensions
 
             if (!string.IsNullOrEmpty(searchFilters.Search))
             {
-                // The text is escaped here and Flurl also encodes query values, so reserved
-                // characters may arrive encoded twice.
-                request = request.SetQueryParam(NEWS_SEARCH_PARAM, Uri.EscapeDataString(searchFilters.Search));
+                // Flurl encodes query values, so the text is set as it is.
+                request = request.SetQueryParam(NEWS_SEARCH_PARAM, searchFilters.Search);
             }
 
             if (!string.IsNullOrEmpty(searchFilters.IncludeNonDiffused))

@@ -51,9 +51,10 @@ namespace NewsExchangeCommon.Pages
             
             MasterPageActionFor(item);
 
-            // Closes the flyout and clears the selection so choosing the same item again raises
-            // ItemSelected again.
-            IsPresented = false;
+            // Closes the flyout unless it is docked beside the page, and clears the selection so
+            // choosing the same item again raises ItemSelected again.
+            if (!((IFlyoutPageController)this).ShouldShowSplitMode)
+                IsPresented = false;
             masterPage.ListView.SelectedItem = null;
         }
 

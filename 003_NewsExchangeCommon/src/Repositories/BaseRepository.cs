@@ -97,13 +97,13 @@ namespace NewsExchangeCommon.Repositories
         }
         
         /// <summary>
-        /// RemoveAll clears every object type in the realm, not only T.
+        /// RemoveAll&lt;T&gt; clears only the objects of type T.
         /// </summary>
         public virtual void DeleteAll()
         {
             using (var transaction = _realm.BeginWrite())
             {
-                _realm.RemoveAll();
+                _realm.RemoveAll<T>();
                 transaction.Commit();
             }
         }

@@ -110,9 +110,11 @@ namespace NewsExchangeCommon.Views
                 if ("NewsItem".Equals(e.PropertyName))
                 {
                     ShouldShowDownloadButton();
-                    // Reset before the existence check so a previous item's video never stays
-                    // loaded when the new item has none.
+                    // Reset before the existence check so a previous item's video or embed never
+                    // stays loaded when the new item has none.
                     mediaElement.ResetContent();
+                    mediaElement.IsVisible = true;
+                    webView.IsVisible = false;
                     if (await ViewModel.CheckVideoExists())
                     {
                         string url = await ViewModel.GetVideoUrl();

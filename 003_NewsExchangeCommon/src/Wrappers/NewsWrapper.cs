@@ -333,14 +333,11 @@ namespace NewsExchangeCommon.Wrappers
         }
 
         /// <summary>
-        /// Mutates the caller's filters; page 0 keeps any offset they already carry.
+        /// Mutates the caller's filters: the offset is set for every page, page 0 included.
         /// </summary>
         public async Task<List<NewsDTO>> GetNews(SearchFilters searchFilters, int page = 0)
         {
-            if (page > 0)
-            {
-                searchFilters.Offset = page * LIMIT;
-            }
+            searchFilters.Offset = page * LIMIT;
             List<NewsDTO> newsList = new List<NewsDTO>();
             try
             {
