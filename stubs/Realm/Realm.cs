@@ -67,7 +67,7 @@ namespace Realms
                 if (obj.Realm?.tables == tables) return obj;
                 var type = obj.GetType();
                 var table = Table(type);
-                var key = type.GetProperties().FirstOrDefault(p => p.IsDefined(typeof(PrimaryKeyAttribute)));
+                var key = PrimaryKey(type);
                 var woven = type.GetCustomAttribute<WovenAttribute>();
                 var helper = woven == null ? null : (IRealmObjectHelper)Activator.CreateInstance(woven.HelperType);
                 var pk = key?.GetValue(obj);
@@ -83,6 +83,8 @@ namespace Realms
                 return obj;
             }
         }
+
+        internal static PropertyInfo PrimaryKey(Type type) => type.GetProperties().FirstOrDefault(p => p.IsDefined(typeof(PrimaryKeyAttribute)));
 
         private static Dictionary<string, object> NewRow(Type type, PropertyInfo key, object pk)
         {
@@ -168,11 +170,15 @@ namespace Realms
             var ids = Tables.SelectMany(t => t.Value).Select((o, i) => (o, i)).ToDictionary(p => p.o, p => p.i);
             JToken Link(RealmObjectBase obj)
             {
-                // An object that another with its primary key replaced is linked to that one.
-                var key = obj.GetType().GetProperties().FirstOrDefault(p => p.IsDefined(typeof(PrimaryKeyAttribute)));
-                var stored = ids.ContainsKey(obj) || key == null || !Tables.TryGetValue(obj.GetType(), out var table) ? obj
-                    : table.FirstOrDefault(o => Equals(key.GetValue(o), key.GetValue(obj)));
-                return stored != null && ids.TryGetValue(stored, out var id) ? new JObject { ["$ref"] = id } : null;
+                if (!ids.TryGetValue(obj, out var id))
+                {
+                    // An object that another with its primary key replaced is linked to that one.
+                    var key = Realm.PrimaryKey(obj.GetType());
+                    var stored = key != null && Tables.TryGetValue(obj.GetType(), out var table)
+                        ? table.FirstOrDefault(o => Equals(key.GetValue(o), key.GetValue(obj))) : null;
+                    if (stored == null || !ids.TryGetValue(stored, out id)) return null;
+                }
+                return new JObject { ["$ref"] = id };
             }
             JToken Value(object value) => value is RealmObjectBase obj ? Link(obj)
                 : value is IEnumerable<RealmObjectBase> list ? new JArray(list.Select(Link).Where(l => l != null))
