@@ -32,6 +32,12 @@ namespace NewsExchange.Droid.Renderers
         {
             base.OnElementChanged(e);
 
+            // The old page no longer holds this renderer through its Appearing event.
+            if (e.OldElement != null)
+            {
+                e.OldElement.Appearing -= Element_Appearing;
+            }
+
             if (Element == null)
             {
                 return;

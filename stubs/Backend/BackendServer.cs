@@ -101,7 +101,7 @@ namespace Backend
                 var q = req.Query;
                 string[] List(string key) => q.TryGetValue(key, out var v) ? v.ToString().Split(',', StringSplitOptions.RemoveEmptyEntries) : null;
                 DateTimeOffset? Date(string key) => q.TryGetValue(key, out var v)
-                    ? DateTime.TryParseExact(v, DateFormat, CultureInfo.InvariantCulture, DateTimeStyles.AssumeLocal, out var d) ? d : throw new FormatException(key)
+                    ? DateTime.TryParseExact(v, DateFormat, CultureInfo.InvariantCulture, DateTimeStyles.AssumeUniversal, out var d) ? d : throw new FormatException(key)
                     : null;
                 int Number(string key, int fallback) => q.TryGetValue(key, out var v) ? int.Parse(v, CultureInfo.InvariantCulture) : fallback;
                 try
@@ -154,7 +154,7 @@ namespace Backend
                 var q = req.Query;
                 var type = q.TryGetValue("type", out var t) ? t.ToString() : "ALL";
                 DateTime? Day(string key) => !q.TryGetValue(key, out var v) ? DateTime.Today
-                    : DateTime.TryParseExact(v, DateFormat, CultureInfo.InvariantCulture, DateTimeStyles.None, out var d) ? d.Date : null;
+                    : DateTime.TryParseExact(v, DateFormat, CultureInfo.InvariantCulture, DateTimeStyles.AssumeUniversal, out var d) ? d.Date : null;
                 if (Day("startDate") is not DateTime from || Day("stopDate") is not DateTime to)
                     return Results.BadRequest("startDate or stopDate unreadable");
                 string Format(DateTime d) => d.ToString("dd/MM/yyyy", CultureInfo.InvariantCulture);

@@ -316,7 +316,14 @@ namespace Realms.Exceptions
         }
     }
 
-    public class RealmMigrationNeededException : RealmException
+    public class RealmFileAccessErrorException : RealmException
+    {
+        public RealmFileAccessErrorException(string message) : base(message)
+        {
+        }
+    }
+
+    public class RealmMigrationNeededException : RealmFileAccessErrorException
     {
         public RealmMigrationNeededException(string message) : base(message)
         {

@@ -93,6 +93,12 @@ namespace NewsExchange.Tests
         {
             var data = AppFixture.NewFolder();
             LogIn(out _, data).Dispose();
+            // A token login that the server fails keeps the token for the next start.
+            using (var server = new FakeServer(p => (500, "")))
+            using (app.Open(out var failed, data, server.Url))
+            {
+                Assert.Contains("[LOG IN]", failed);
+            }
             using var phone = app.Open(out var screen, data);
             InOrder(screen, "== News ==", "EU-LEADERS-AGREE-ON-JOINT-EN");
         }
@@ -139,8 +145,12 @@ namespace NewsExchange.Tests
                 var before = Calls(data, "/news?");
                 phone.Run("pull");
                 Assert.Equal(before + 1, Calls(data, "/news?"));
+                // Shown again within the minute, the list still polls once a minute.
+                phone.Run("tap DESIGN-WEEK");
+                phone.Run("back");
+                before = Calls(data, "/news?");
                 phone.Run("wait 61");
-                Assert.Equal(before + 2, Calls(data, "/news?"));
+                Assert.Equal(before + 1, Calls(data, "/news?"));
                 InOrder(phone.Run("pick TODAY = 1 DAY UPCOMING"), "DERBY-MATCH-HIGHLIGHTS-FEED", "SUMMIT-CLOSING-STATEMENTS", "EU-LEADERS");
                 phone.Run("tap TYPE");
                 InOrder(phone.Run("tap SPORT"), "- ALL\n", "- SPORT (selected)");
@@ -165,6 +175,10 @@ namespace NewsExchange.Tests
             Assert.DoesNotContain("Pictures filmed", screen);
             Assert.DoesNotContain("LEAD", phone.Run("tap fullscreen"));
             Assert.Contains("LEAD", phone.Run("tap fullscreen"));
+            phone.Run("tap fullscreen");
+            Assert.Contains("LEAD", phone.Run("back"));
+            Assert.DoesNotContain("LEAD", phone.Run("tap fullscreen"));
+            phone.Run("back");
             Assert.Contains("filmed in Brussels.Sound: natural", phone.Run("tap DOPESHEET"));
             InOrder(phone.Run("doubletap Brussels, NEXA"), "* Toast: Clipboard: Text successfully copied", "* Clipboard: Brussels, NEXA");
             phone.Run("tap media");
@@ -181,6 +195,22 @@ namespace NewsExchange.Tests
         [Fact]
         public void J08_SearchFindsPagesFiltersAndOpensResults()
         {
+            // A results page that timed out is asked for again by the next load.
+            var pages = 0;
+            using (var server = new FakeServer(p => p.Contains("/login") ? (200, Token) : !p.Contains("text=") ? (404, "")
+                : !p.Contains("offset=10") ? (200, FakeServer.News(("first", 2))) : (pages++ == 0 ? 0 : 200, FakeServer.News(("late", 1)))))
+            using (var slow = app.Open(out _, null, server.Url))
+            {
+                slow.Run("type USERNAME = demo");
+                slow.Run("type PASSWORD = demo123");
+                slow.Run("tap LOG IN");
+                slow.Run("answer Ok");
+                slow.Run("tap search");
+                slow.Run("type Full Text Search = x");
+                Assert.Contains("thumbnail/first/0", slow.Run("tap Search"));
+                Assert.DoesNotContain("thumbnail/late/0", slow.Run("more"));
+                Assert.Contains("thumbnail/late/0", slow.Run("more"));
+            }
             using var phone = LogIn(out _);
             phone.Run("tap search");
             phone.Run("tap CATEGORIES");
@@ -272,11 +302,16 @@ namespace NewsExchange.Tests
                 phone.Run("toggle 1");
                 Assert.Equal(FirebaseNotificationManager.Topics.All, FirebaseNotificationManager.GetCurrentTopic().Result);
             }
-            using var server = new FakeServer(p => p.Contains("/login") ? (200, Token) : p.Contains("/news") ? (200, "[]") : (p.Contains("/eltatiaAlerts") ? 0 : 404, ""));
+            var alerts = 0;
+            using var server = new FakeServer(p => p.Contains("/login") ? (200, Token) : p.Contains("/news") ? (200, "[]")
+                : (p.Contains("/eltatiaAlerts") ? (alerts++ == 0 ? 0 : 401) : 404, ""));
             using (var phone = app.Open(out _, data, server.Url))
             {
                 phone.Run("menu");
                 Assert.Contains(TimeOut, phone.Run("tap NOTIFICATIONS"));
+                // A fetch that fails otherwise ends the loading too.
+                phone.Run("menu");
+                Assert.DoesNotContain("Loading...", phone.Run("tap NOTIFICATIONS"));
             }
         }
 
@@ -301,6 +336,12 @@ namespace NewsExchange.Tests
                 InOrder(phone.Run("tap notification_evf"), "[notification_off]", "Notifications are not allowed on your device",
                     "* Started android.settings.APP_NOTIFICATION_SETTINGS");
                 Assert.Empty(CrossFirebasePushNotification.Current.SubscribedTopics);
+                // Allowed again in the settings, the list enables the bar when it shows again.
+                phone.Run("notifications on");
+                phone.Run("tap EU-LEADERS");
+                screen = phone.Run("back");
+                Assert.Contains("switch 1: off\n", screen);
+                Assert.DoesNotContain("not allowed", screen);
             }
             finally
             {

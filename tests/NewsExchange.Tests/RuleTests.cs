@@ -13,10 +13,12 @@ using NewsExchangeCommon.Extensions;
 using NewsExchangeCommon.Models;
 using NewsExchangeCommon.Models.Exceptions;
 using NewsExchangeCommon.Models.Realm;
+using NewsExchangeCommon.Repositories;
 using NewsExchangeCommon.ViewModels;
 using NewsExchangeCommon.Wrappers;
 using Newtonsoft.Json;
 using Plugin.FirebasePushNotification;
+using Xamarin.Essentials;
 using Xamarin.Forms;
 using Xunit;
 
@@ -62,9 +64,30 @@ namespace NewsExchange.Tests
             var dto = JsonConvert.DeserializeObject<NewsDTO>(@"{""newsml"":{""categories"":[{""qcode"":""X""}],""lastModified"":""1700000000000"",
 ""itemState"":""usable"",""contentMeta"":{""headline"":""h"",""dopesheet"":""d"",""dateline"":""dl""}}}");
             Assert.Equal("X", dto.categories.Single().qcode);
-            Assert.Equal(0, dto.lastUpdate);
+            Assert.Equal(1700000000000L, dto.lastUpdate);
             Assert.Null(dto.itemState);
             Assert.Null(dto.headline);
+        }
+
+        [Fact]
+        public void StoredNewsReadBackKeepsItsCategories()
+        {
+            var (before, folder, copy) = (FileSystem.AppDataDirectory, AppFixture.NewFolder(), AppFixture.NewFolder());
+            Directory.CreateDirectory(folder);
+            Directory.CreateDirectory(copy);
+            try
+            {
+                FileSystem.AppDataDirectory = folder;
+                new NewsRepository().Save(Item("EUROPE,Science"));
+                // The next start of the app reads the stored file afresh.
+                File.Copy(Path.Combine(folder, "default.realm"), Path.Combine(copy, "default.realm"));
+                FileSystem.AppDataDirectory = copy;
+                Assert.Equal("EUROPE Science", string.Join(" ", new NewsRepository().GetAll().Single().Categories.Select(c => c.Qcode)));
+            }
+            finally
+            {
+                FileSystem.AppDataDirectory = before;
+            }
         }
 
         static News Item(string categories, string service = null, string refined = null, string type = null) => new News(new NewsDTO
@@ -126,13 +149,18 @@ namespace NewsExchange.Tests
                 FromDate = new DateTime(2024, 3, 5, 14, 7, 9), ToDate = new DateTime(2024, 12, 31, 23, 0, 0),
                 Limit = 20, Offset = 30, StartCdnId = "c9", Search = "a b&c", IncludeNonDiffused = "7"
             };
-            // Dates are sent alike whatever the phone's date separator.
+            // Dates are sent alike whatever the phone's date separator, in UTC whatever its time zone (here UTC+9).
             var culture = (CultureInfo)CultureInfo.InvariantCulture.Clone();
             culture.DateTimeFormat.DateSeparator = ".";
             CultureInfo.CurrentCulture = culture;
+            var zone = Environment.GetEnvironmentVariable("TZ");
+            Environment.SetEnvironmentVariable("TZ", "Asia/Tokyo");
+            TimeZoneInfo.ClearCachedData();
             var url = new FlurlClient("http://127.0.0.1/").Request("news").WithSearchFilters(filters).Url;
+            Environment.SetEnvironmentVariable("TZ", zone);
+            TimeZoneInfo.ClearCachedData();
             CultureInfo.CurrentCulture = CultureInfo.InvariantCulture;
-            var expected = "categories=MIDDLEEAST,X sources=S1 transmissionTypes=NE_D,EVF startDate=05/03/24T14:07:09z stopDate=31/12/24T23:00:00z "
+            var expected = "categories=MIDDLEEAST,X sources=S1 transmissionTypes=NE_D,EVF startDate=05/03/24T05:07:09z stopDate=31/12/24T14:00:00z "
                 + "limit=20 offset=30 startCdnid=c9 text=a b&c includeNonDiffused=7";
             Assert.Equal(expected, string.Join(" ", url.QueryParams.Select(p => p.Name + "=" + p.Value)));
             Assert.Contains("&text=a%20b%26c&", url.ToString());

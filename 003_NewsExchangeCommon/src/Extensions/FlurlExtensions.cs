@@ -74,14 +74,14 @@ namespace NewsExchangeCommon.Extensions
 
             if (searchFilters.FromDate != null)
             {
-                // Two-digit year, day first, with literal 'T' and 'z'. 5 March 2024 14:07:09
-                // becomes "05/03/24T14:07:09z" in any culture. The time is not converted to UTC first.
-                request = request.SetQueryParam(NEWS_START_PARAM, searchFilters.FromDate?.ToString("dd/MM/yy'T'HH:mm:ss'z'", CultureInfo.InvariantCulture));
+                // Two-digit year, day first, with literal 'T' and 'z', in UTC. 5 March 2024 14:07:09
+                // UTC becomes "05/03/24T14:07:09z" in any culture.
+                request = request.SetQueryParam(NEWS_START_PARAM, searchFilters.FromDate?.ToUniversalTime().ToString("dd/MM/yy'T'HH:mm:ss'z'", CultureInfo.InvariantCulture));
             }
 
             if (searchFilters.ToDate != null)
             {
-                request = request.SetQueryParam(NEWS_STOP_PARAM, searchFilters.ToDate?.ToString("dd/MM/yy'T'HH:mm:ss'z'", CultureInfo.InvariantCulture));
+                request = request.SetQueryParam(NEWS_STOP_PARAM, searchFilters.ToDate?.ToUniversalTime().ToString("dd/MM/yy'T'HH:mm:ss'z'", CultureInfo.InvariantCulture));
             }
 
             // Limit and Offset are only sent when positive, so zero leaves the server default in

@@ -10,7 +10,7 @@ namespace NewsExchangeCommon.Models
     public class ELTATIAAlertDTO
     {
         private long _dateCreationStamp;
-        public long _dateModificationStamp;
+        private long _dateModificationStamp;
 
         public long id { get; set; }
         public string description { get; set; }

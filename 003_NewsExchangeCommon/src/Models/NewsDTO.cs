@@ -112,11 +112,11 @@ namespace NewsExchangeCommon.Models
                             categories = newsCategories.ToObject<List<NamedObjectDTO>>();
                         }
 
-                        // A missing "lastModified" throws. A value that does not fit Int32, such
-                        // as a millisecond stamp, fails TryParse and leaves lastUpdate at 0.
+                        // A missing "lastModified" throws. A value that is not a number leaves
+                        // lastUpdate at 0; a millisecond stamp fits the long.
                         var strLastModified = _newsml["lastModified"].ToString();
-                        var tmpLastModified = 0;
-                        Int32.TryParse(strLastModified, out tmpLastModified);
+                        var tmpLastModified = 0L;
+                        Int64.TryParse(strLastModified, out tmpLastModified);
                         lastUpdate = tmpLastModified;
 
 

@@ -16,7 +16,7 @@ namespace NewsExchangeCommon.Pages
         public LiveDetailsPage(string id)
         {
             InitializeComponent();
-            liveDetailsView.LiveId = id;
+            liveDetailsView.LiveId = LiveId = id;
         }
 
         protected override void OnAppearing()
@@ -25,13 +25,15 @@ namespace NewsExchangeCommon.Pages
             // Paired with the message sent on disappearing, so landscape is allowed only while
             // this page is visible.
             MessagingCenter.Send(this, "AllowLandscape");
+            // Gives the view back the id cleared on disappearing, so a page shown again reloads.
+            liveDetailsView.LiveId = LiveId;
         }
 
         protected override void OnDisappearing()
         {
             base.OnDisappearing();
             MessagingCenter.Send(this, "PreventLandscape");
-            // Clears the view's live id once the page leaves the screen.
+            // Clears the view's live id once the page leaves the screen; the page keeps its own.
             liveDetailsView.LiveId = null;
         }
     }

@@ -27,9 +27,9 @@ namespace NewsExchangeCommon.Pages
             base.OnAppearing();
 
             // Read on every appearance so the name tracks the current sign-in; GetAsync yields
-            // null when no "user" entry exists.
+            // null when no "user" entry exists, and logout leaves an empty one.
             var userDataJson = await SecureStorage.GetAsync("user");
-            loginUserName.Text = userDataJson ?? "-no user-";
+            loginUserName.Text = string.IsNullOrEmpty(userDataJson) ? "-no user-" : userDataJson;
         }
 
         private void Phone_Tapped(object sender, EventArgs e)

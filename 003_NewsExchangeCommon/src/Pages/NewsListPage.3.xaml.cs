@@ -20,7 +20,7 @@ namespace NewsExchangeCommon.Pages
 
         public static readonly BindableProperty PlayVideoProperty = BindableProperty.Create(nameof(PlayVideo), typeof(bool), typeof(NewsListPage), false, BindingMode.OneWay, propertyChanged: PlayVideoPropertyChanged);
 
-        public static readonly BindableProperty ShouldDisplayDownloadButtonProperty = BindableProperty.Create(nameof(ShouldDisplayDownloadButton), typeof(bool), typeof(NewsDetailsViewModel), false, BindingMode.OneWay, propertyChanged: ShouldDisplayDownloadButtonPropertyChanged);
+        public static readonly BindableProperty ShouldDisplayDownloadButtonProperty = BindableProperty.Create(nameof(ShouldDisplayDownloadButton), typeof(bool), typeof(NewsListPage), false, BindingMode.OneWay, propertyChanged: ShouldDisplayDownloadButtonPropertyChanged);
 
         private DataTemplate CreateNewsItemTemplate()
         {

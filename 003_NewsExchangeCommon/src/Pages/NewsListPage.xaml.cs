@@ -54,6 +54,7 @@ namespace NewsExchangeCommon.Pages
         }
 
         private bool shouldContinueTimer = true;
+        private int timerCount;
         private readonly ControlTemplate _newsListTemplate = new ControlTemplate(typeof(TabletNewsListTemplate));
 
         public bool ShouldDisplayDownloadButton
@@ -108,8 +109,10 @@ namespace NewsExchangeCommon.Pages
             // The flag is reset before the timer starts, so a page that was hidden and shown again
             // resumes polling.
             shouldContinueTimer = true;
-            // Polls for news every 60 seconds while the page is visible.
-            Device.StartTimer(TimeSpan.FromSeconds(60), TimerFunc);
+            // Polls for news every 60 seconds while the page is visible. Only the newest timer
+            // runs on, so a timer from an earlier appearance stops at its next tick.
+            var timer = ++timerCount;
+            Device.StartTimer(TimeSpan.FromSeconds(60), () => timer == timerCount && TimerFunc());
 
             // Detaching before attaching keeps the handler attached once, however often the page
             // reappears.
@@ -148,6 +151,7 @@ namespace NewsExchangeCommon.Pages
                 // With nothing stored, the first transmission type is used and "ALL" is shown as
                 // selected.
                 ViewModel.TransmissionTypesSelected.Add(ViewModel.TransmissionTypes.First());
+                ViewModel.PreviousTypesSelected.AddRange(ViewModel.TransmissionTypesSelected);
                 typeListView.SelectedItems.Add("ALL");
             }
 
@@ -251,8 +255,9 @@ namespace NewsExchangeCommon.Pages
 
         private async void ManageNotificationIconAndBar()
         {
-            // &= can only turn the bar off here, never on.
-            ViewModel.IsSettingsBarEnabled &= await DependencyService.Get<IDeviceUtils>().AreNotificationsEnabled();
+            // Follows the device's setting, so notifications allowed while the page was away
+            // enable the bar again.
+            ViewModel.IsSettingsBarEnabled = await DependencyService.Get<IDeviceUtils>().AreNotificationsEnabled();
 
             var status = await FirebaseNotificationManager.GetCurrentTopic();
             string imageFile;

@@ -55,7 +55,7 @@ namespace NewsExchangeCommon.Pages
             }
 
             // Getting notification status
-            ViewModel.IsSettingsBarEnabled = ViewModel.IsSettingsBarEnabled & (await DependencyService.Get<Interfaces.IDeviceUtils>().AreNotificationsEnabled());
+            ViewModel.IsSettingsBarEnabled = await DependencyService.Get<Interfaces.IDeviceUtils>().AreNotificationsEnabled();
 
             // Getting notifications
             await ViewModel.GetELTATIAAlerts(() => TimeOutLabel.IsVisible = true);

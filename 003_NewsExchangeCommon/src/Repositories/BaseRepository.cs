@@ -19,8 +19,9 @@ namespace NewsExchangeCommon.Repositories
         }
 
         /// <summary>
-        /// Retries until the realm opens; each migration or Realm error bumps the shared schema
-        /// version first, so the loop does not end until an open succeeds.
+        /// Retries until the realm opens; each migration or schema version error bumps the shared
+        /// schema version first. A file that cannot be read or opened fails at once, since no
+        /// version helps.
         /// </summary>
         private void InitDatabase()
         {
@@ -35,7 +36,7 @@ namespace NewsExchangeCommon.Repositories
                 {
                     UpdateSchemaVersion();
                 }
-                catch (RealmException)
+                catch (RealmException e) when (!(e is RealmFileAccessErrorException))
                 {
                     UpdateSchemaVersion();
                 }

@@ -75,8 +75,8 @@ namespace NewsExchangeCommon.ViewModels
         }
 
         /// <summary>
-        /// IsLoading is cleared after a timeout, but any other exception skips that line and leaves
-        /// it true.
+        /// IsLoading is cleared however the fetch ends; any exception other than a timeout is
+        /// passed on.
         /// </summary>
         public async Task GetELTATIAAlerts(Action onTimeOut = null)
         {
@@ -91,7 +91,10 @@ namespace NewsExchangeCommon.ViewModels
             {
                 onTimeOut?.Invoke();
             }
-            IsLoading = false;
+            finally
+            {
+                IsLoading = false;
+            }
         }
     }
 }

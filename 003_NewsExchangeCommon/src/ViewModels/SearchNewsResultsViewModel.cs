@@ -101,8 +101,8 @@ namespace NewsExchangeCommon.ViewModels
         {
             try
             {
-                // The page is advanced before the request, so a timed-out page is not requested
-                // again.
+                // The page is advanced before the request, and moved back when it times out, so
+                // the next load requests it again.
                 _page++;
                 var list = (await Wrapper.GetNews(SearchFilters, _page)).Select(dto => new News(dto))
                     .OrderByDescending(news => news.ScheduledStart).ToList();
@@ -113,6 +113,7 @@ namespace NewsExchangeCommon.ViewModels
             }
             catch (AppTimeoutException)
             {
+                _page--;
                 IsRefreshing = false;
             }
         }

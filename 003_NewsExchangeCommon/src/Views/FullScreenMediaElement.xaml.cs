@@ -40,6 +40,7 @@ namespace NewsExchangeCommon.Views
         }
         private bool _isDownloadButtonVisible = true;
         private bool shouldContinueTimer = true;
+        private int timerCount;
 
         private Frame frameFullScreen;
         private Frame frameDownload;
@@ -118,15 +119,17 @@ namespace NewsExchangeCommon.Views
                 {
                     Command = new Command((o) =>
                     {
-                        // Shows the overlay buttons. The timer started below hides them again. The
-                        // download button appears only while it is enabled.
+                        // Shows the overlay buttons. The timer started below hides them again, unless
+                        // a later tap started a newer one. The download button appears only while it
+                        // is enabled.
                         shouldContinueTimer = false;
                         frameFullScreen.IsVisible = true;
                         if (_isDownloadButtonVisible)
                         {
                             frameDownload.IsVisible = true;
                         }
-                        Device.StartTimer(TimeSpan.FromSeconds(3), TimerFunc);
+                        var timer = ++timerCount;
+                        Device.StartTimer(TimeSpan.FromSeconds(3), () => timer == timerCount && TimerFunc());
                         shouldContinueTimer = true;
                     })
                 });
@@ -142,8 +145,8 @@ namespace NewsExchangeCommon.Views
             // The XAML declares no content, so this keeps the grid set above as Content.
             InitializeComponent();
 
-            // The buttons start out visible and are hidden after five seconds.
-            Device.StartTimer(TimeSpan.FromSeconds(5), TimerFunc);
+            // The buttons start out visible and are hidden after five seconds, unless tapped first.
+            Device.StartTimer(TimeSpan.FromSeconds(5), () => timerCount == 0 && TimerFunc());
         }
 
         private bool TimerFunc()
@@ -164,14 +167,13 @@ namespace NewsExchangeCommon.Views
             if (!IsFullScreen)
             {
                 StartFullScreen();
+                // Cleared when the page disappears, whether this button or back closed it.
+                IsFullScreen = true;
             }
             else
             {
                 Navigation.PopModalAsync();
             }
-
-            // Flipped after the push or pop, so the next tap does the opposite.
-            IsFullScreen = !IsFullScreen;
         }
 
         protected override void OnParentSet()
@@ -230,6 +232,7 @@ namespace NewsExchangeCommon.Views
             {
                 contentPage.Content = null;
                 Content = grid;
+                IsFullScreen = false;
             };
 
             Navigation.PushModalAsync(contentPage);

@@ -54,7 +54,13 @@ namespace NewsExchangeCommon.Views
                 return;
             }
 
+            var id = _viewModel.Id;
             var source = await _viewModel.GetLiveStreamingSourceAsync();
+            // A load for an id that has changed meanwhile leaves the view to the newer one.
+            if (id != _viewModel.Id)
+            {
+                return;
+            }
             if (source != null)
             {
                 // The stream address is wrapped in an HTML page rather than loaded directly, so

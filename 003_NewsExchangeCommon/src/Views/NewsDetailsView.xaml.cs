@@ -103,8 +103,8 @@ namespace NewsExchangeCommon.Views
             InitializeComponent();
             webView.IsVisible = false;
             mediaElement.DownloadAction = DownloadVideo;
-            // The handler is async void, so several NewsItem changes can overlap and the last one
-            // to finish decides the visible player and source.
+            // The handler is async void, so several NewsItem changes can overlap; one whose item
+            // has changed meanwhile stops after its lookups, leaving the player to the current item.
             ViewModel.PropertyChanged += new System.ComponentModel.PropertyChangedEventHandler(async (sender, e) =>
             {
                 if ("NewsItem".Equals(e.PropertyName))
@@ -115,11 +115,16 @@ namespace NewsExchangeCommon.Views
                     mediaElement.ResetContent();
                     mediaElement.IsVisible = true;
                     webView.IsVisible = false;
+                    var item = ViewModel.NewsItem;
                     if (await ViewModel.CheckVideoExists())
                     {
                         string url = await ViewModel.GetVideoUrl();
                         // The token is built but not used by either branch below.
                         string token = "Bearer " + await ContextHelper.AccessToken();
+                        if (item != ViewModel.NewsItem)
+                        {
+                            return;
+                        }
                         if (ViewModel.isSocialNews())
                         {
                             mediaElement.IsVisible = false;

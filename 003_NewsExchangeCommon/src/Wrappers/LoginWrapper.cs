@@ -13,7 +13,7 @@ namespace NewsExchangeCommon.Wrappers
         
         /// <summary>
         /// A 401 becomes NotAuthorizedException; any other failure is only handled, so null is
-        /// stored and returned.
+        /// returned and the stored token is kept.
         /// </summary>
         public async Task<TokenDTO> Login(string email, string password)
         {
@@ -40,15 +40,14 @@ namespace NewsExchangeCommon.Wrappers
             {
                 ExceptionHandling.Handle(ex);
             }
-            // This runs even when the request failed, so the stored token is replaced with null.
-            await ContextHelper.Token(resToken);
+            // Only a token that the server gave replaces the stored one.
+            if (resToken != null) await ContextHelper.Token(resToken);
             return resToken;
         }
 
     
         /// <summary>
-        /// Skips the request when no token is stored, yet still stores and returns null in that
-        /// case.
+        /// Skips the request when no token is stored, and returns null then.
         /// </summary>
         public async Task<TokenDTO> LoginWithToken()
         {
@@ -68,7 +67,7 @@ namespace NewsExchangeCommon.Wrappers
                 {
                     ExceptionHandling.Handle(fex);
                 // Only 401 is turned into NotAuthorizedException; other HTTP failures fall through
-                // and store null.
+                // and keep the stored token.
                 if (fex.StatusCode == (int)HttpStatusCode.Unauthorized)
                 {
                     throw new NotAuthorizedException();
@@ -78,7 +77,7 @@ namespace NewsExchangeCommon.Wrappers
             }
   
             }
-            await ContextHelper.Token(resToken);
+            if (resToken != null) await ContextHelper.Token(resToken);
             return resToken;
         }
 

@@ -265,12 +265,12 @@ namespace NewsExchangeCommon.Wrappers
                                 .WithTimeout(20)
                                 .GetAsync();
 
-                var imageJson = await imageUrl.ReceiveStream();
+                var imageJson = await imageUrl.ReceiveBytes();
 
-                var stream = imageJson;
+                var bytes = imageJson;
 
-                // The same stream is handed out on every open of the image source.
-                return ImageSource.FromStream(() => stream);
+                // A new MemoryStream is handed out on every open of the image source.
+                return ImageSource.FromStream(() => new MemoryStream(bytes));
 
             }
             catch (FlurlHttpException ex)

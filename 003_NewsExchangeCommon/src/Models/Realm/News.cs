@@ -928,12 +928,14 @@ namespace NewsExchangeCommon.Models.Realm
 
         /// <summary>
         /// Also used by RealmHelper.CreateInstance. It runs before any property is set, so the
-        /// category fields are computed from an empty object.
+        /// category fields are computed from an empty object. The plain list that computation
+        /// cached is dropped, so a stored item read back reads its stored categories.
         /// </summary>
         [Preserve(AllMembers = true)]
         public News()
         {
             InitCategoryNameAndImage();
+            _categories = null;
         }
 
         /// <summary>
