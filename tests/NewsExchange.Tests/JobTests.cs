@@ -20,9 +20,9 @@ namespace NewsExchange.Tests
 
         public JobTests(AppFixture app) => this.app = app;
 
-        Phone LogIn(out string screen, string data = null)
+        Phone LogIn(out string screen, string data = null, string backend = null)
         {
-            var phone = app.Open(out _, data);
+            var phone = app.Open(out _, data, backend);
             phone.Run("type USERNAME = demo");
             phone.Run("type PASSWORD = demo123");
             phone.Run("tap LOG IN");
@@ -199,12 +199,8 @@ namespace NewsExchange.Tests
             var pages = 0;
             using (var server = new FakeServer(p => p.Contains("/login") ? (200, Token) : !p.Contains("text=") ? (404, "")
                 : !p.Contains("offset=10") ? (200, FakeServer.News(("first", 2))) : (pages++ == 0 ? 0 : 200, FakeServer.News(("late", 1)))))
-            using (var slow = app.Open(out _, null, server.Url))
+            using (var slow = LogIn(out _, null, server.Url))
             {
-                slow.Run("type USERNAME = demo");
-                slow.Run("type PASSWORD = demo123");
-                slow.Run("tap LOG IN");
-                slow.Run("answer Ok");
                 slow.Run("tap search");
                 slow.Run("type Full Text Search = x");
                 Assert.Contains("thumbnail/first/0", slow.Run("tap Search"));
