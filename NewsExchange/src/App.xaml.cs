@@ -23,7 +23,7 @@ namespace NewsExchange
             var httpHandler = new AuthenticatedHttpImageClientHandler();
             // Accepts a server certificate only when it has no SSL policy errors; any error
             // rejects the connection.
-            httpHandler.ServerCertificateCustomValidationCallback += (sender, cert, chaun, sslPolicyError) =>
+            httpHandler.ServerCertificateCustomValidationCallback += (sender, cert, chain, sslPolicyError) =>
             {
                 return sslPolicyError == SslPolicyErrors.None;
             };

@@ -14,9 +14,9 @@ namespace NewsExchangeCommon.Core
             // returned unchanged.
             var handler = base.CreateMessageHandler();
 
-            if (handler is HttpClientHandler x)
+            if (handler is HttpClientHandler clientHandler)
             {
-                x.ServerCertificateCustomValidationCallback = (message, cert, chain, errors) => {
+                clientHandler.ServerCertificateCustomValidationCallback = (message, cert, chain, errors) => {
                     // A certificate is accepted only when the platform found no SSL policy errors.
                     return errors == SslPolicyErrors.None;
                 };

@@ -58,73 +58,73 @@ namespace NewsExchangeCommon.Core
         /// Works in pairs per key: the first call records the time, and the second logs the elapsed
         /// time and clears the key, so a third call starts a new pair.
         /// </summary>
-        public void LogTime(String c, String basemsg, params object[] parameters)
+        public void LogTime(String className, String basemsg, params object[] parameters)
         {
             string timeDiffInfo = string.Empty;
             var timeNow = DateTime.Now;
             var lastTime = DateTime.Now;
-            if (LastDT != null && LastDT.ContainsKey(c))
+            if (LastDT != null && LastDT.ContainsKey(className))
             {
-                lastTime = LastDT[c];
+                lastTime = LastDT[className];
                 timeDiffInfo = timeNow.Subtract(lastTime).ToString("G");
-                LastDT.Remove(c);
+                LastDT.Remove(className);
             }
             else
             {
-                LastDT[c] = timeNow;
+                LastDT[className] = timeNow;
             }
 
             var msg = string.Format("{0} {1:G} ({2})", basemsg, timeNow.TimeOfDay, timeDiffInfo);
-            LogMessage(c, LogLevel.DEBUG, msg, parameters);
+            LogMessage(className, LogLevel.DEBUG, msg, parameters);
         }
 
-        public void LogDebug(String c, String message, params object[] parameters)
+        public void LogDebug(String className, String message, params object[] parameters)
         {
             // Null or empty messages are dropped without being written.
             if (string.IsNullOrEmpty(message))
             {
                 return;
             }
-            LogMessage(c, LogLevel.DEBUG, message, parameters);
+            LogMessage(className, LogLevel.DEBUG, message, parameters);
         }
 
-        public void LogInfo(String c, String message, params object[] parameters)
+        public void LogInfo(String className, String message, params object[] parameters)
         {
             if (string.IsNullOrEmpty(message))
             {
                 return;
             }
-            LogMessage(c, LogLevel.INFO, message, parameters);
+            LogMessage(className, LogLevel.INFO, message, parameters);
         }
 
-        public void LogWarning(String c, String message, params object[] parameters)
+        public void LogWarning(String className, String message, params object[] parameters)
         {
             if (string.IsNullOrEmpty(message))
             {
                 return;
             }
-            LogMessage(c, LogLevel.WARNING, message, parameters);
+            LogMessage(className, LogLevel.WARNING, message, parameters);
         }
 
-        public void LogError(String c, String message, params object[] parameters)
+        public void LogError(String className, String message, params object[] parameters)
         {
             if (string.IsNullOrEmpty(message))
             {
                 return;
             }
-            LogMessage(c, LogLevel.ERROR, message, parameters);
+            LogMessage(className, LogLevel.ERROR, message, parameters);
         }
 
-        public void LogError(String c, Exception exc)
+        public void LogError(String className, Exception exc)
         {
             if (exc == null)
             {
                 return;
             }
-            LogMessage(c, LogLevel.ERROR, exc.ToString());
+            LogMessage(className, LogLevel.ERROR, exc.ToString());
         }
 
-        void LogMessage(String c, LogLevel level, String message, params object[] parameters)
+        void LogMessage(String className, LogLevel level, String message, params object[] parameters)
         {
             try
             {
@@ -137,7 +137,7 @@ namespace NewsExchangeCommon.Core
 
                 // The message is placed in the line first, then the whole line is formatted again
                 // with the parameters, so braces in the message act as placeholders.
-                string resultMsg = string.Format ("[{0:MM/dd/yy HH:mm:ss}]\t| LogLevel : {1}\t| Class : {2}\t| {3} \r\n", DateTime.Now, level, c, message);
+                string resultMsg = string.Format ("[{0:MM/dd/yy HH:mm:ss}]\t| LogLevel : {1}\t| Class : {2}\t| {3} \r\n", DateTime.Now, level, className, message);
 
                 if (parameters != null && parameters.Length > 0)
                 {

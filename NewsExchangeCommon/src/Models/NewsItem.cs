@@ -37,8 +37,8 @@ namespace NewsExchangeCommon.Models
         public string Dopesheet { get; set; }
         public string DateLine { get; set; }
         public string[] Categories { get; set; }
-        public string CategorieImage { get; set; }
-        public string CategorieType { get; set; }
+        public string CategoryImage { get; set; }
+        public string CategoryType { get; set; }
         public string DownloadState { get; set; }
         public float DownloadProgress { get; set; }
         public string DownloadRequest { get; set; }

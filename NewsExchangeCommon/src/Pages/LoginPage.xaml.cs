@@ -58,7 +58,7 @@ namespace NewsExchangeCommon.Pages
                 var me = await ViewModel.LoginWithToken();
                 if (me != null)
                 {
-                    ViewModel.LoadInitalState();
+                    ViewModel.LoadInitialState();
                     OnLoginSuccess();
                 }
             }
@@ -91,7 +91,7 @@ namespace NewsExchangeCommon.Pages
                 var me = await ViewModel.Login();
 				if (me != null)
                 {
-					ViewModel.LoadInitalState();
+					ViewModel.LoadInitialState();
                     OnLoginSuccess();
                 }
             }
@@ -104,7 +104,7 @@ namespace NewsExchangeCommon.Pages
             }
         }
 
-        void Handle_Sing_Up_Tapped(object sender, System.EventArgs e)
+        void Handle_Sign_Up_Tapped(object sender, System.EventArgs e)
         {
             OnSignInClicked();
         }

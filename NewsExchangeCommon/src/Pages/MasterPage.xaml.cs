@@ -28,8 +28,8 @@ namespace NewsExchangeCommon.Pages
 
             // Read on every appearance so the name tracks the current sign-in; GetAsync yields
             // null when no "user" entry exists, and logout leaves an empty one.
-            var userDataJson = await SecureStorage.GetAsync("user");
-            loginUserName.Text = string.IsNullOrEmpty(userDataJson) ? "-no user-" : userDataJson;
+            var userName = await SecureStorage.GetAsync("user");
+            loginUserName.Text = string.IsNullOrEmpty(userName) ? "-no user-" : userName;
         }
 
         private void Phone_Tapped(object sender, EventArgs e)

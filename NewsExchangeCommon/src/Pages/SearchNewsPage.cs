@@ -129,7 +129,7 @@ namespace NewsExchangeCommon.Pages {
                 Xamarin.Forms.BindableObjectExtensions.SetAppThemeColor(button, Xamarin.Forms.VisualElement.BackgroundColorProperty, NewsExchangeCommon.Core.CoreDesign.LightTertiaryColor, NewsExchangeCommon.Core.CoreDesign.DarkTertiaryColor);
             }
             ManageSearchButton();
-            ManageSerarchFilter();
+            ManageSearchFilter();
         }
 
         private void TransmissionType_Clicked(object sender, System.EventArgs e) {
@@ -142,7 +142,7 @@ namespace NewsExchangeCommon.Pages {
                 Xamarin.Forms.BindableObjectExtensions.SetAppThemeColor(button, Xamarin.Forms.VisualElement.BackgroundColorProperty, NewsExchangeCommon.Core.CoreDesign.LightTertiaryColor, NewsExchangeCommon.Core.CoreDesign.DarkTertiaryColor);
             }
             ManageSearchButton();
-            ManageSerarchFilter();
+            ManageSearchFilter();
         }
 
         private void Search_Clicked(object sender, System.EventArgs e) {
@@ -151,7 +151,7 @@ namespace NewsExchangeCommon.Pages {
 
         private void Any_PropertyChanged(object sender, System.ComponentModel.PropertyChangedEventArgs e) {
             ManageSearchButton();
-            ManageSerarchFilter();
+            ManageSearchFilter();
         }
 
         private void ManageSearchButton() {
@@ -163,7 +163,7 @@ namespace NewsExchangeCommon.Pages {
             Navigation.PopToRootAsync();
         }
 
-        private void ManageSerarchFilter() {
+        private void ManageSearchFilter() {
             if (CategoriesFilterLabel.Text == null) {
                 return;
             }

@@ -99,13 +99,13 @@ namespace NewsExchangeCommon.Pages
         void OnSizeChanged(object sender, EventArgs e)
         {
             // Landscape is simply width greater than height, so a square size counts as portrait.
-            var boolPortraitToLandscape = Width > Height;
+            var isLandscape = Width > Height;
 
             // Computed before IsLandscape is overwritten, so it compares against the previous
             // size; the first size event after construction compares against false.
-            OrientationChanged = (boolPortraitToLandscape != IsLandscape);
+            OrientationChanged = (isLandscape != IsLandscape);
 
-            IsLandscape = boolPortraitToLandscape;
+            IsLandscape = isLandscape;
 
 			if (Device.Idiom == TargetIdiom.Phone)
 			{

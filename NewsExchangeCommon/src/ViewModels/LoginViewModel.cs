@@ -73,7 +73,7 @@ namespace NewsExchangeCommon.ViewModels
         /// Saves the categories, sources and transmission types that the search form reads. async
         /// void, so the caller goes on before they are saved.
         /// </summary>
-        public async void LoadInitalState()
+        public async void LoadInitialState()
         {
             var wrapper = new NamedObjectsWrapper();
             var categories = await wrapper.GetCategories();

@@ -294,7 +294,7 @@ namespace NewsExchangeCommon.ViewModels
         private static int GetIndexToInsert(ObservableCollection<News> listToUpdate, News news)
         {
             int index = 0;
-            bool continuant = false;
+            bool found = false;
 
             if (listToUpdate.Count == 0)
             {
@@ -310,13 +310,13 @@ namespace NewsExchangeCommon.ViewModels
             { 
                 if (listToUpdate[index].ScheduledStart.CompareTo(news.ScheduledStart) < 0)
                 {
-                    continuant = true;
+                    found = true;
                 }
                 else
                 {
                     index++;
                 }
-            } while (index < listToUpdate.Count && !continuant);
+            } while (index < listToUpdate.Count && !found);
 
             return index;
         }

@@ -228,7 +228,7 @@ namespace NewsExchangeCommon.Views
 
             // Hand the grid back to this view when the page goes away. The page's content is
             // cleared first so the grid has no other parent.
-            contentPage.Disappearing += (sender1, e1) =>
+            contentPage.Disappearing += (sender, e) =>
             {
                 contentPage.Content = null;
                 Content = grid;

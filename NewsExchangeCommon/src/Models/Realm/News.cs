@@ -750,11 +750,11 @@ namespace NewsExchangeCommon.Models.Realm
         }
 
         /// <summary>
-        /// Despite the name, this yields the last element of Categories. When the list is empty or
-        /// its last entry is null, it returns a new, unstored Category rather than null.
+        /// The last element of Categories. When the list is empty or its last entry is null, it
+        /// returns a new, unstored Category rather than null.
         /// </summary>
         [Ignored]
-        public Category FirstCategorie { 
+        public Category LastCategory { 
             get
             {
                 if(Categories != null && Categories.LastOrDefault() != null) return Categories.LastOrDefault();
