@@ -32,7 +32,7 @@ namespace NewsExchangeCommon.Pages
         protected async override void OnAppearing()
         {
             base.OnAppearing();
-            object userName = null;
+            string userName = null;
             try
             {
                 userName = await SecureStorage.GetAsync("user");
@@ -43,7 +43,7 @@ namespace NewsExchangeCommon.Pages
                 // Any failure to read the stored name, including the ignored
                 // ArgumentNullException, leaves the field as an empty string rather than null, so
                 // the Entry binding always receives a string.
-                ViewModel.Username = userName != null && !string.IsNullOrEmpty(userName.ToString()) ? userName.ToString() : "";
+                ViewModel.Username = !string.IsNullOrEmpty(userName) ? userName : "";
             }
 
             // Silent sign-in runs only when a stored access token exists; otherwise the page waits

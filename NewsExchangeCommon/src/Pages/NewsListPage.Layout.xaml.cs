@@ -218,8 +218,7 @@ namespace NewsExchangeCommon.Pages
             gridLayoutManager.SetBinding(GridLayout.SpanCountProperty, "ListColumnCount");
             newsListView.LayoutManager = gridLayoutManager;
 
-            var newsItemTemplate = CreateNewsItemTemplate();
-            newsListView.ItemTemplate = newsItemTemplate;
+            newsListView.ItemTemplate = CreateNewsItemTemplate();
 
             pullToRefresh.PullableContent = newsListView;
             mainLayout.Children.Add(pullToRefresh);
@@ -272,8 +271,7 @@ namespace NewsExchangeCommon.Pages
             typeListView.Margin = new Thickness(5, 5, 5, 0);
             typeListView.ItemTapped += TypeListView_ItemTapped;
 
-            var typeItemTemplate = CreateTypeItemTemplate();
-            typeListView.ItemTemplate = typeItemTemplate;
+            typeListView.ItemTemplate = CreateTypeItemTemplate();
             typeStackLayout.Children.Add(typeListView);
 
             var okButton = new Button

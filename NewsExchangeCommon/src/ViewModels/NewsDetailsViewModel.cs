@@ -71,9 +71,8 @@ namespace NewsExchangeCommon.ViewModels
             // The token source is local and never cancelled here, so the download runs to
             // completion.
             CancellationTokenSource tokenSource = new CancellationTokenSource();
-            CancellationToken ct = tokenSource.Token;
 
-            await Wrapper.DownloadVideo(NewsItem, downloadPath, ct, path =>
+            await Wrapper.DownloadVideo(NewsItem, downloadPath, tokenSource.Token, path =>
             { 
                 otherEndAction?.Invoke();
                 DependencyService.Get<IToastNotificator>().Notify(new NotificationOptions

@@ -22,21 +22,19 @@ namespace NewsExchangeCommon.Views
             };
             SetThemeColor(layout, VisualElement.BackgroundColorProperty, "LightPrimaryColor", "DarkPrimaryColor");
 
-            var media = new FullScreenMediaElement
+            mediaElement = new FullScreenMediaElement
             {
-                HeightRequest = (double)new OnIdiom<double> { Phone = 170, Tablet = 340, Desktop = 340, TV = 340 }
+                HeightRequest = new OnIdiom<double> { Phone = 170, Tablet = 340, Desktop = 340, TV = 340 }
             };
-            mediaElement = media;
-            layout.Children.Add(media);
+            layout.Children.Add(mediaElement);
 
-            var web = new WebView
+            webView = new WebView
             {
                 VerticalOptions = LayoutOptions.FillAndExpand,
                 HorizontalOptions = LayoutOptions.FillAndExpand,
                 HeightRequest = 210
             };
-            webView = web;
-            layout.Children.Add(web);
+            layout.Children.Add(webView);
 
             var slugRow = CreateRow();
             var slugLabel = CreateSecondaryLabel(LayoutOptions.StartAndExpand);
@@ -125,12 +123,11 @@ namespace NewsExchangeCommon.Views
 
             layout.Children.Add(CreateExpandableLabel("SHOTLIST", "NewsItem.Shotlist"));
 
-            var scrollView = new ScrollView
+            Content = new ScrollView
             {
                 Orientation = ScrollOrientation.Vertical,
                 Content = layout
             };
-            Content = scrollView;
         }
 
         private static StackLayout CreateRow()

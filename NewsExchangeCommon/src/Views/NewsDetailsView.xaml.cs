@@ -105,7 +105,7 @@ namespace NewsExchangeCommon.Views
             mediaElement.DownloadAction = DownloadVideo;
             // The handler is async void, so several NewsItem changes can overlap; one whose item
             // has changed meanwhile stops after its lookups, leaving the player to the current item.
-            ViewModel.PropertyChanged += new System.ComponentModel.PropertyChangedEventHandler(async (sender, e) =>
+            ViewModel.PropertyChanged += async (sender, e) =>
             {
                 if ("NewsItem".Equals(e.PropertyName))
                 {
@@ -119,8 +119,6 @@ namespace NewsExchangeCommon.Views
                     if (await ViewModel.CheckVideoExists())
                     {
                         string url = await ViewModel.GetVideoUrl();
-                        // The token is built but not used by either branch below.
-                        string token = "Bearer " + await ContextHelper.AccessToken();
                         if (item != ViewModel.NewsItem)
                         {
                             return;
@@ -154,7 +152,7 @@ namespace NewsExchangeCommon.Views
                         }
                     }
                 }
-            });
+            };
         }
         private void Label_DoubleTapped(object sender, EventArgs e)
         {

@@ -16,7 +16,6 @@ namespace NewsExchangeCommon.Wrappers
 
         public BaseWrapper()
         {
-            CustomHttpClientFactory ss = new NewsExchangeCommon.Core.CustomHttpClientFactory();
             _flurlClient = new FlurlClient(ContextHelper.BASE_URL).Configure(settings =>
             {
                 // The client uses CustomHttpClientFactory for every request it sends.

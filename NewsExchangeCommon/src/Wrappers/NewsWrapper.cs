@@ -43,7 +43,6 @@ namespace NewsExchangeCommon.Wrappers
         /// </summary>
         private void ResetFlurlClient()
         {
-            var factory = new CustomHttpClientFactory();
             _flurlClient = new FlurlClient(ContextHelper.BASE_URL).Configure(settings =>
            {
                settings.HttpClientFactory = new CustomHttpClientFactory();
@@ -67,15 +66,13 @@ namespace NewsExchangeCommon.Wrappers
             string result = null;
             try
             {
-                var videoURl = _flurlClient.Request("live")
+                var response = _flurlClient.Request("live")
                                .AppendPathSegment(getEmpId(news.Shotlist))
                                .WithHeader("Accept", "text/plain")
                                .WithOAuthBearerToken(await ContextHelper.AccessToken())
                                .WithTimeout(20)
                                .GetAsync();
-                var v = await (await videoURl).GetStringAsync();
-
-                result = v;
+                result = await (await response).GetStringAsync();
             }
             catch (Exception ex)
             {
@@ -100,19 +97,16 @@ namespace NewsExchangeCommon.Wrappers
             string result = null;
             try
             {
-                string URl = ContextHelper.BASE_URL;
                 // An absolute URL is built here, so the client's base URL does not apply to this
                 // request.
-                var stream_url = URl.AppendPathSegment("preview")
+                var streamUrl = ContextHelper.BASE_URL.AppendPathSegment("preview")
                                .AppendPathSegment(news.Guid, true).ToString();
-                var videoURl = _flurlClient.Request(stream_url)
+                var response = _flurlClient.Request(streamUrl)
                                .WithHeader("Accept", "text/plain")
                                .WithOAuthBearerToken(await ContextHelper.AccessToken())
                                .WithTimeout(20)
                                .GetAsync();
-                var v = await (await videoURl).GetStringAsync();
-
-                result = v;
+                result = await (await response).GetStringAsync();
             }
             catch (Exception ex)
             {
@@ -150,14 +144,13 @@ namespace NewsExchangeCommon.Wrappers
             {
 
 
-                var videoURl = _flurlClient.Request("videoExists")
+                var response = _flurlClient.Request("videoExists")
                                .AppendPathSegment(news.CdnId, true)
                                .AppendPathSegment("mp4")
                                .WithOAuthBearerToken(await ContextHelper.AccessToken())
                                .WithTimeout(20)
                                .GetAsync();
-                var v = await (await videoURl).GetStringAsync();
-                result = v;
+                result = await (await response).GetStringAsync();
             }
             catch (Exception ex)
             {
@@ -170,7 +163,7 @@ namespace NewsExchangeCommon.Wrappers
         /// A folder creation failure is only logged, and the download then goes to downloadPath
         /// itself.
         /// </summary>
-        public async Task DownloadVideo(News news, string downloadPath, CancellationToken cancelationToken,
+        public async Task DownloadVideo(News news, string downloadPath, CancellationToken cancellationToken,
             Action<string> onFinish)
         {
             var cdnId = news.CdnId;
@@ -215,7 +208,7 @@ namespace NewsExchangeCommon.Wrappers
                 {
                     Logger.Instance.LogError("DownloadVideo", ex);
                 }
-            }, cancelationToken);
+            }, cancellationToken);
         }
 
         public async Task<ImageSource> LoadThumbnail(String cdnId)
@@ -223,14 +216,13 @@ namespace NewsExchangeCommon.Wrappers
 
             try
             {
-                var thumbnailUrl = _flurlClient.Request("thumbnail")
+                var response = _flurlClient.Request("thumbnail")
                                 .AppendPathSegment(cdnId, true)
                                 .AppendPathSegment(0)
                                 .WithOAuthBearerToken(await ContextHelper.AccessToken())
                                 .WithTimeout(20)
                                 .GetAsync();
-                var thumbJson = await thumbnailUrl.ReceiveBytes();
-                var bytes = thumbJson;
+                var bytes = await response.ReceiveBytes();
                 // A new MemoryStream is created each time the source opens the stream, so the
                 // bytes can be read more than once.
                 return ImageSource.FromStream(() => new MemoryStream(bytes));
@@ -258,16 +250,14 @@ namespace NewsExchangeCommon.Wrappers
         {
             try
             {
-                var imageUrl = _flurlClient.Request("video")
+                var response = _flurlClient.Request("video")
                                 .AppendPathSegment(news.CdnId, true)
                                 .AppendPathSegment("mp4")
                                 .WithOAuthBearerToken(await ContextHelper.AccessToken())
                                 .WithTimeout(20)
                                 .GetAsync();
 
-                var imageJson = await imageUrl.ReceiveBytes();
-
-                var bytes = imageJson;
+                var bytes = await response.ReceiveBytes();
 
                 // A new MemoryStream is handed out on every open of the image source.
                 return ImageSource.FromStream(() => new MemoryStream(bytes));

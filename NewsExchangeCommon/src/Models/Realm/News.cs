@@ -587,7 +587,7 @@ namespace NewsExchangeCommon.Models.Realm
         {
             get
             {
-                if (IsManaged) return (Metadata)(RealmObjectBase)GetValue(nameof(Metadata));
+                if (IsManaged) return (Metadata)GetValue(nameof(Metadata));
                 return _metadata;
             }
             set
@@ -598,7 +598,7 @@ namespace NewsExchangeCommon.Models.Realm
                     RaisePropertyChanged(nameof(Metadata));
                     return;
                 }
-                SetValue(nameof(Metadata), (RealmObjectBase)value);
+                SetValue(nameof(Metadata), value);
             }
         }
 
@@ -969,7 +969,7 @@ namespace NewsExchangeCommon.Models.Realm
             this.Dopesheet = ParseHtmlToDisplay(dto.dopesheet);
             this.Dateline = dto.dateline;
             this.Restrictions = dto.restrictions;
-            this.ScheduledStart = (DateTimeOffset)dto.scheduledStart;
+            this.ScheduledStart = dto.scheduledStart;
             this.Metadata = new Metadata(dto.metadata);
             this.ScheduledStartStamp = dto.scheduledStartStamp;
             // Children are only appended to the unmanaged lists here. They reach the realm when
