@@ -10,15 +10,15 @@ using Xunit;
 
 namespace NewsExchange.Tests
 {
-    /// <summary>The jobs of PLAN section 5, each driven from the device against the backend stand-in.</summary>
+    /// <summary>What a person does on each screen, driven from the device against the backend stand-in.</summary>
     [Collection("app")]
-    public class JobTests
+    public class ScreenTests
     {
         const string TimeOut = "Connection time out! Please try again.";
         const string Token = @"{""username"":""demo"",""token"":""t""}";
         readonly AppFixture app;
 
-        public JobTests(AppFixture app) => this.app = app;
+        public ScreenTests(AppFixture app) => this.app = app;
 
         Phone LogIn(out string screen, string data = null, string backend = null)
         {
@@ -64,14 +64,14 @@ namespace NewsExchange.Tests
         static int Calls(string data, string path) => Regex.Matches(File.ReadAllText(Path.Combine(data, "NewsExchange.log")), "Calling .*" + Regex.Escape(path)).Count;
 
         [Fact]
-        public void J01_StartShowsTheLoginScreenWithTheAppVersion()
+        public void StartShowsTheLoginScreenWithTheAppVersion()
         {
             using var phone = app.Open(out var screen);
             InOrder(screen, "Log in", "entry \"USERNAME\"", "entry \"PASSWORD\"", "[LOG IN]", "[SIGN UP]", "v" + ContextHelper.APP_VERSION);
         }
 
         [Fact]
-        public void J02_LogInNeedsTheRightPasswordAndTheDisclaimer()
+        public void LogInNeedsTheRightPasswordAndTheDisclaimer()
         {
             using var phone = app.Open(out _);
             phone.Run("type USERNAME = demo");
@@ -89,7 +89,7 @@ namespace NewsExchange.Tests
         }
 
         [Fact]
-        public void J03_AStoredTokenSignsInAtStart()
+        public void AStoredTokenSignsInAtStart()
         {
             var data = AppFixture.NewFolder();
             LogIn(out _, data).Dispose();
@@ -104,7 +104,7 @@ namespace NewsExchange.Tests
         }
 
         [Fact]
-        public void J04_TheEyeShowsAndHidesThePassword()
+        public void TheEyeShowsAndHidesThePassword()
         {
             using var phone = app.Open(out _);
             Assert.Contains("entry \"PASSWORD\": ******", phone.Run("type PASSWORD = secret"));
@@ -113,7 +113,7 @@ namespace NewsExchange.Tests
         }
 
         [Fact]
-        public void J05_SignUpShowsTheSignInPageAndOpensItInTheBrowser()
+        public void SignUpShowsTheSignInPageAndOpensItInTheBrowser()
         {
             using var phone = app.Open(out _);
             InOrder(phone.Run("tap SIGN UP"), "== Sign In ==", "web https://sso.newsportal.example/auth/XUI/#/new-user/");
@@ -121,7 +121,7 @@ namespace NewsExchange.Tests
         }
 
         [Fact]
-        public void J06_NewsListFiltersPagesRefreshesAndPolls()
+        public void NewsListFiltersPagesRefreshesAndPolls()
         {
             var data = AppFixture.NewFolder();
             using (LogIn(out var screen, data))
@@ -167,7 +167,7 @@ namespace NewsExchange.Tests
         }
 
         [Fact]
-        public void J07_NewsDetailsShowTheItemItsVideoAndDownloadIt()
+        public void NewsDetailsShowTheItemItsVideoAndDownloadIt()
         {
             using var phone = LogIn(out _);
             var screen = phone.Run("tap EU-LEADERS");
@@ -193,7 +193,7 @@ namespace NewsExchange.Tests
         }
 
         [Fact]
-        public void J08_SearchFindsPagesFiltersAndOpensResults()
+        public void SearchFindsPagesFiltersAndOpensResults()
         {
             // A results page that timed out is asked for again by the next load.
             var pages = 0;
@@ -242,7 +242,7 @@ namespace NewsExchange.Tests
         }
 
         [Fact]
-        public void J09_LiveShowsTheFourChannelsAndTheirStreams()
+        public void LiveShowsTheFourChannelsAndTheirStreams()
         {
             var data = AppFixture.NewFolder();
             using (var phone = LogIn(out _, data))
@@ -263,7 +263,7 @@ namespace NewsExchange.Tests
         }
 
         [Fact]
-        public void J10_OutlooksFollowThePeriodTheTypeAndCustomDates()
+        public void OutlooksFollowThePeriodTheTypeAndCustomDates()
         {
             string Day(int days) => DateTime.Today.AddDays(days).ToString("dd/MM/yyyy");
             using var phone = LogIn(out _);
@@ -283,7 +283,7 @@ namespace NewsExchange.Tests
         }
 
         [Fact]
-        public void J11_NotificationsListTheAlertsAndSetTheTopics()
+        public void NotificationsListTheAlertsAndSetTheTopics()
         {
             var data = AppFixture.NewFolder();
             using (var phone = LogIn(out _, data))
@@ -312,7 +312,7 @@ namespace NewsExchange.Tests
         }
 
         [Fact]
-        public void J12_TheBellSetsTheTopicsAndChecksTheDevice()
+        public void TheBellSetsTheTopicsAndChecksTheDevice()
         {
             using var phone = LogIn(out var screen);
             Assert.Contains("toolbar: [notification_off] [search]", screen);
@@ -346,7 +346,7 @@ namespace NewsExchange.Tests
         }
 
         [Fact]
-        public void J13_PreferencesOpenTheAppSettings()
+        public void PreferencesOpenTheAppSettings()
         {
             using var phone = LogIn(out _);
             InOrder(phone.Run("menu"), "-- menu --", "demo", "NEWS", "LIVE", "OUTLOOKS", "NOTIFICATIONS", "PREFERENCES", "ABOUT", "LOGOUT");
@@ -354,7 +354,7 @@ namespace NewsExchange.Tests
         }
 
         [Fact]
-        public void J14_AboutShowsTheUsageAgreement()
+        public void AboutShowsTheUsageAgreement()
         {
             using var phone = LogIn(out _);
             phone.Run("menu");
@@ -362,7 +362,7 @@ namespace NewsExchange.Tests
         }
 
         [Fact]
-        public void J15_MenuContactsOpenPhoneAndEmail()
+        public void MenuContactsOpenPhoneAndEmail()
         {
             using var phone = LogIn(out _);
             phone.Run("menu");
@@ -371,7 +371,7 @@ namespace NewsExchange.Tests
         }
 
         [Fact]
-        public void J16_LogoutClearsTokenUserAndTopics()
+        public void LogoutClearsTokenUserAndTopics()
         {
             var data = AppFixture.NewFolder();
             using (var phone = LogIn(out _, data))
@@ -390,7 +390,7 @@ namespace NewsExchange.Tests
         }
 
         [Fact]
-        public void J17_APushNotificationOpensItsNewsOrTheAlerts()
+        public void APushNotificationOpensItsNewsOrTheAlerts()
         {
             using var phone = LogIn(out _);
             InOrder(phone.Run("notify NX1005"), "RESEARCHERS-MAP-MELTING-GLAC", "EVNX", "Oslo, NORDTV");
@@ -399,7 +399,7 @@ namespace NewsExchange.Tests
         }
 
         [Fact]
-        public void J18_ATabletShowsListAndDetailsSideBySideInLandscape()
+        public void ATabletShowsListAndDetailsSideBySideInLandscape()
         {
             var screens = Device(app.Url, "tablet", AppFixture.NewFolder(), "type USERNAME = demo", "type PASSWORD = demo123", "tap LOG IN", "answer Ok",
                 "tap LIVE", "tap NEWS", "rotate", "tap EU-LEADERS", "tap SOCIAL-VIDEO", "tap EU-LEADERS", "tap SOCIAL-VIDEO", "tap PARLIAMENT");
@@ -414,7 +414,7 @@ namespace NewsExchange.Tests
         }
 
         [Fact]
-        public void J19_TheActionBarShowsTheLastTitledPage()
+        public void TheActionBarShowsTheLastTitledPage()
         {
             using var phone = app.Open(out var screen);
             Assert.StartsWith("== ==", screen);
@@ -431,7 +431,7 @@ namespace NewsExchange.Tests
         }
 
         [Fact]
-        public void J20_LogsAndHandledErrorsGoToTheLogFile()
+        public void LogsAndHandledErrorsGoToTheLogFile()
         {
             var data = AppFixture.NewFolder();
             using var phone = app.Open(out _, data);
